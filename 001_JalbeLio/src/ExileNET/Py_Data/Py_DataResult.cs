@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+namespace ExileNET.Py_Data
+{
+    public class Py_DataResult
+    {
+        public Py_DataResult(JObject jsonResult)
+        {
+            // The label is read from "type", not from "label".
+            Label = (string)jsonResult["type"];
+            JArray result = (JArray)jsonResult["result"];
+            ResultEntriess = new List<py_data_ResultEntries>();
+            // A missing "result" key throws here, and so does an element that is not an object.
+            foreach (JObject u in result)
+                ResultEntriess.Add(new py_data_ResultEntries(u));
+        }
+
+        public string Label { get; internal set; }
+
+        public List<py_data_ResultEntries> ResultEntriess { get; internal set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+namespace ExileNET.Trade_Data_Statss
+{
+    public class Trade_Data_StatsResult
+    {
+        public Trade_Data_StatsResult(JObject jsonResult)
+        {
+            Label = (string)jsonResult["label"];
+            // This keeps the order of "entries". A missing "entries" key throws, and every element
+            // must be a JSON object.
+            ResultEntriess = (from u in jsonResult["entries"] select new trade_data_statsResultEntries((JObject)u)).ToList();
+        }
+
+        public string Label { get; internal set; }
+
+        public List<trade_data_statsResultEntries> ResultEntriess { get; internal set; }
+    }
+}
