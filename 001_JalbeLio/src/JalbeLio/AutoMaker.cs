@@ -15,7 +15,6 @@ using System.Timers;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
-using WindowsInput;
 
 namespace JalbeLio
 {

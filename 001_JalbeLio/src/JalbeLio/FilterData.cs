@@ -4,7 +4,6 @@ using SharpDX;
 using System.Media;
 using System.Security.Cryptography;
 using System.Web.Script.Serialization;
-using WindowsInput;
 using SharpDX.Mathematics.Interop;
 
 namespace JalbeLio

@@ -1,0 +1,99 @@
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace JalbeLio.Tests
+{
+    public class UpdaterTests
+    {
+        private static void MakeArchive(string path, params (string Name, byte[] Data)[] entries)
+        {
+            using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
+                foreach (var entry in entries)
+                    using (var stream = zip.CreateEntry(entry.Name).Open())
+                        stream.Write(entry.Data, 0, entry.Data.Length);
+        }
+
+        [Fact]
+        public void Update_InstallsEveryFile_DeletesArchive_AndStartsJalbeLioAgain()
+        {
+            using (var run = new ProgramRun())
+            {
+                File.WriteAllText(run.PathOf("readme.txt"), "old");
+                MakeArchive(run.PathOf("PBUpdate.zip"), ("readme.txt", Encoding.UTF8.GetBytes("new")), ("data/sub/a.txt", Encoding.UTF8.GetBytes("a")));
+
+                run.Start("Updater.exe", "JalbeLio.exe");
+
+                Assert.True(run.Process.WaitForExit(30000), "the updater closes itself after the update");
+                Assert.Equal("new", File.ReadAllText(run.PathOf("readme.txt")));
+                Assert.Equal("a", File.ReadAllText(run.PathOf("data/sub/a.txt")));
+                Assert.False(File.Exists(run.PathOf("PBUpdate.zip")));
+                Assert.True(ProgramRun.WaitFor(() => run.ProcessesRunning("JalbeLio.exe").Length > 0, 10000));
+            }
+        }
+
+        [Fact]
+        public void CancelDuringUpdate_LeavesOldFiles_AndStartsOldJalbeLio()
+        {
+            using (var run = new ProgramRun())
+            {
+                File.WriteAllText(run.PathOf("readme.txt"), "old");
+                MakeArchive(run.PathOf("PBUpdate.zip"), ("readme.txt", Encoding.UTF8.GetBytes("new")), ("big.bin", new byte[600 * 1024 * 1024]));
+
+                run.Start("Updater.exe", "JalbeLio.exe");
+                string window = null;
+                Assert.True(ProgramRun.WaitFor(() => (window = ProgramRun.FindWindow("JalbeLio")) != null, 20000));
+                // The cancel button of the 120-dpi layout, as Mono scales it to 96 dpi.
+                ProgramRun.Click(window, 400, 219);
+
+                Assert.True(run.Process.WaitForExit(30000));
+                Assert.Equal("old", File.ReadAllText(run.PathOf("readme.txt")));
+                Assert.False(File.Exists(run.PathOf("big.bin")));
+                Assert.Empty(Directory.GetDirectories(run.Folder, ".update-*"));
+                Assert.True(File.Exists(run.PathOf("PBUpdate.zip")));
+                Assert.True(ProgramRun.WaitFor(() => run.ProcessesRunning("JalbeLio.exe").Length > 0, 10000));
+            }
+        }
+
+        [Theory]
+        [InlineData("missing")]
+        [InlineData("short")]
+        [InlineData("empty")]
+        [InlineData("corrupt")]
+        [InlineData("escaping")]
+        public void BadArchive_ShowsError_KeepsWindowOpen_AndOldFiles(string kind)
+        {
+            using (var run = new ProgramRun())
+            {
+                var archive = run.PathOf("PBUpdate.zip");
+                File.WriteAllText(run.PathOf("readme.txt"), "old");
+                if (kind == "short") File.WriteAllBytes(archive, new byte[10]);
+                if (kind == "empty") MakeArchive(archive);
+                if (kind == "corrupt") File.WriteAllBytes(archive, Encoding.ASCII.GetBytes(new string('x', 200)));
+                if (kind == "escaping") MakeArchive(archive, ("readme.txt", Encoding.UTF8.GetBytes("new")), ("../escaped.txt", Encoding.UTF8.GetBytes("x")));
+
+                run.Start("Updater.exe", "JalbeLio.exe");
+
+                Assert.True(ProgramRun.WaitFor(() => ProgramRun.FindWindow("^OK$") != null, 20000), "the error message box shows");
+                Assert.False(run.Process.HasExited);
+                Assert.Equal("old", File.ReadAllText(run.PathOf("readme.txt")));
+                Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(run.Folder), "escaped.txt")));
+                Assert.Equal(kind != "missing", File.Exists(archive));
+            }
+        }
+
+        [Fact]
+        public void JalbeLio_Starts_WithItsMainWindow()
+        {
+            using (var run = new ProgramRun())
+            {
+                run.Start("JalbeLio.exe");
+                Assert.True(ProgramRun.WaitFor(() => ProgramRun.FindWindow("^JalbeLio$") != null, 20000));
+                Assert.False(run.Process.HasExited);
+            }
+        }
+    }
+}
