@@ -6,6 +6,50 @@ namespace JalbeLio
 {
     public partial class ChangeGemSettings : Form
     {
+        public ChangeGemSettings(Main mainForm)
+        {
+            this.InitializeComponent();
+            this.mainForm = mainForm;
+        }
+
+        private CheckBox[] ActiveBoxes => new[] { this.checkBoxActive, this.checkBoxActive2, this.checkBoxActive3, this.checkBoxActive4, this.checkBoxActive5 };
+
+        private void ChangeGemSettings_Load(object sender, EventArgs e)
+        {
+            Settings.GemSettings gem = this.mainForm.Settings.GetGemSettings();
+            this.comboBoxAltQ.SelectedIndex = gem.AltQ;
+            this.comboBoxAltA.SelectedIndex = gem.AltA;
+            this.comboBoxAltZ.SelectedIndex = gem.AltZ;
+            this.comboBoxModifier1.SelectedIndex = gem.Modifier1;
+            this.comboBoxModifier2.SelectedIndex = gem.Modifier2;
+            this.comboBoxModifier3.SelectedIndex = gem.Modifier3;
+            this.numericDelay.Value = Math.Max(this.numericDelay.Minimum, Math.Min(this.numericDelay.Maximum, gem.Delay));
+            for (int i = 0; i < this.ActiveBoxes.Length; i++)
+            {
+                this.ActiveBoxes[i].Checked = gem.Active[i];
+            }
+            this.checkBoxManualMouse.Checked = gem.ManualMouse;
+            this.textBoxWheelClick.Text = gem.WheelClick;
+        }
+
+        private void ChangeGemSettings_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            Settings.GemSettings gem = new Settings.GemSettings
+            {
+                AltQ = this.comboBoxAltQ.SelectedIndex,
+                AltA = this.comboBoxAltA.SelectedIndex,
+                AltZ = this.comboBoxAltZ.SelectedIndex,
+                Modifier1 = this.comboBoxModifier1.SelectedIndex,
+                Modifier2 = this.comboBoxModifier2.SelectedIndex,
+                Modifier3 = this.comboBoxModifier3.SelectedIndex,
+                Delay = (int)this.numericDelay.Value,
+                Active = Array.ConvertAll(this.ActiveBoxes, box => box.Checked),
+                ManualMouse = this.checkBoxManualMouse.Checked,
+                WheelClick = this.textBoxWheelClick.Text
+            };
+            this.mainForm.Settings.SetGemSettings(gem);
+        }
+
         /// <summary>
         /// Builds every control. Each Alt and modifier combo box lists "no change" as item 0.
         /// numericDelay allows 0 to 500 in steps of 10. The key text boxes are read-only, so they

@@ -10,6 +10,8 @@ namespace JalbeLio
     /// </summary>
     public abstract class ClipboardAPI
     {
+        internal const int CF_UNICODETEXT = 13;
+
         [DllImport("user32", EntryPoint = "OpenClipboard")]
         internal static extern bool OpenClipboard(IntPtr hWndNewOwner);
 
@@ -38,17 +40,51 @@ namespace JalbeLio
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetText(string content)
         {
+            if (!OpenClipboard(IntPtr.Zero))
+            {
+                return;
+            }
+            try
+            {
+                EmptyClipboard();
+                SetClipboardData(CF_UNICODETEXT, Marshal.StringToHGlobalUni(content));
+            }
+            finally
+            {
+                CloseClipboard();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string GetText(int format)
         {
-            return null;
+            if (!IsClipboardFormatAvailable(format) || !OpenClipboard(IntPtr.Zero))
+            {
+                return null;
+            }
+            try
+            {
+                IntPtr data = GetClipboardData(format);
+                if (data == IntPtr.Zero)
+                {
+                    return null;
+                }
+                return format == CF_UNICODETEXT ? Marshal.PtrToStringUni(data) : Marshal.PtrToStringAnsi(data);
+            }
+            finally
+            {
+                CloseClipboard();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ClearText()
         {
+            if (OpenClipboard(IntPtr.Zero))
+            {
+                EmptyClipboard();
+                CloseClipboard();
+            }
         }
     }
 }

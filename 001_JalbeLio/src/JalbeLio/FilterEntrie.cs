@@ -12,6 +12,8 @@ namespace JalbeLio {
             set;
         }
         public FilterEntrie(string id, string name) {
+            ID = id;
+            Name = name;
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using JalbeLio.Properties;
 
@@ -12,6 +14,13 @@ namespace JalbeLio
         {
             this.InitializeComponent();
             this.mainForm = obj;
+            // The notes ship beside the program as a plain text file.
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReleaseNotes.txt");
+            if (File.Exists(path))
+            {
+                this.lastUpdate = File.GetLastWriteTime(path);
+                this.releaseNoteTextBox.Text = File.ReadAllText(path);
+            }
         }
 
         private void BannerPictureBox_Click(object sender, EventArgs e)
@@ -20,6 +29,7 @@ namespace JalbeLio
 
         private void ReleaseNoteTextBox_LinkClicked(object sender, LinkClickedEventArgs e)
         {
+            Process.Start(e.LinkText);
         }
 
         private void CloseButton_Click(object sender, EventArgs e)

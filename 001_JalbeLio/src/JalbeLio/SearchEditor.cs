@@ -34,7 +34,7 @@ namespace JalbeLio
         private Button _BtnOk;
         private Button _BtnCancel;
 
-        private string GameName => Type.GameType?.Name;
+        private string GameName => PoeEconomy.PoeEconomyApi.GetConfiguredGame().ToString();
 
         /// <summary>
         /// The editor writes into the config object that was passed in; a new one is used only when

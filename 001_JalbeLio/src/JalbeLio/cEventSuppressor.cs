@@ -49,7 +49,8 @@ namespace JalbeLio
             Dictionary<object, Delegate[]> dictionary = new Dictionary<object, Delegate[]>();
             // head, key, next and handler are private fields of EventHandlerList and its entry
             // type, not public API.
-            FieldInfo fieldHead = this.typEventHandlerList.GetField("head", BindingFlags.Instance | BindingFlags.NonPublic);
+            // Mono names these fields with a leading underscore (_head, _key, _next, _handler).
+            FieldInfo fieldHead = this.typEventHandlerList.GetField("head", BindingFlags.Instance | BindingFlags.NonPublic) ?? this.typEventHandlerList.GetField("_head", BindingFlags.Instance | BindingFlags.NonPublic);
             object head = fieldHead.GetValue(this.handlerList);
             // A control with no handlers at all yields an empty dictionary.
             if (head == null)
@@ -59,9 +60,9 @@ namespace JalbeLio
             // The entry type is private, so its fields are looked up from the head object's
             // runtime type.
             Type typEntry = head.GetType();
-            FieldInfo fieldKey = typEntry.GetField("key", BindingFlags.Instance | BindingFlags.NonPublic);
-            FieldInfo fieldNext = typEntry.GetField("next", BindingFlags.Instance | BindingFlags.NonPublic);
-            FieldInfo fieldHandler = typEntry.GetField("handler", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo fieldKey = typEntry.GetField("key", BindingFlags.Instance | BindingFlags.NonPublic) ?? typEntry.GetField("_key", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo fieldNext = typEntry.GetField("next", BindingFlags.Instance | BindingFlags.NonPublic) ?? typEntry.GetField("_next", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo fieldHandler = typEntry.GetField("handler", BindingFlags.Instance | BindingFlags.NonPublic) ?? typEntry.GetField("_handler", BindingFlags.Instance | BindingFlags.NonPublic);
             return this.CollectEntries(dictionary, head, fieldKey, fieldNext, fieldHandler);
         }
 
@@ -112,12 +113,13 @@ namespace JalbeLio
                 return;
             }
             object key = null;
-            // Event keys are private static fields named "Event" plus the name. The walk climbs
+            // Event keys are private static fields named "Event" plus the name (Mono: the name
+            // plus "Event"). The walk climbs
             // base types because the field may be declared higher up. An unknown name leaves key
             // null.
             for (Type type = this.control.GetType(); type != null && key == null; type = type.BaseType)
             {
-                FieldInfo field = type.GetField("Event" + eventName, BindingFlags.Static | BindingFlags.NonPublic);
+                FieldInfo field = type.GetField("Event" + eventName, BindingFlags.Static | BindingFlags.NonPublic) ?? type.GetField(eventName + "Event", BindingFlags.Static | BindingFlags.NonPublic);
                 if (field != null)
                 {
                     key = field.GetValue(null);
@@ -162,7 +164,7 @@ namespace JalbeLio
             object key = null;
             for (Type type = this.control.GetType(); type != null && key == null; type = type.BaseType)
             {
-                FieldInfo field = type.GetField("Event" + eventName, BindingFlags.Static | BindingFlags.NonPublic);
+                FieldInfo field = type.GetField("Event" + eventName, BindingFlags.Static | BindingFlags.NonPublic) ?? type.GetField(eventName + "Event", BindingFlags.Static | BindingFlags.NonPublic);
                 if (field != null)
                 {
                     key = field.GetValue(null);

@@ -1,0 +1,110 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace JalbeLio
+{
+    public partial class Main
+    {
+        private Button lineNotifyButton;
+        private Button gemSettingsButton;
+        private Button releaseNoteButton;
+        private MyGroupBox searchGroup;
+        private ListBox searchList;
+        private Button addSearchButton;
+        private Button editSearchButton;
+        private Label filterLabel;
+
+        private void InitializeComponent()
+        {
+            this.lineNotifyButton = new Button();
+            this.gemSettingsButton = new Button();
+            this.releaseNoteButton = new Button();
+            this.searchGroup = new MyGroupBox();
+            this.searchList = new ListBox();
+            this.addSearchButton = new Button();
+            this.editSearchButton = new Button();
+            this.filterLabel = new Label();
+            this.searchGroup.SuspendLayout();
+            this.SuspendLayout();
+            //
+            // lineNotifyButton
+            //
+            this.lineNotifyButton.Location = new Point(12, 12);
+            this.lineNotifyButton.Name = "lineNotifyButton";
+            this.lineNotifyButton.Size = new Size(110, 25);
+            this.lineNotifyButton.Text = "LINE Notify";
+            this.lineNotifyButton.Click += new System.EventHandler(this.lineNotifyButton_Click);
+            //
+            // gemSettingsButton
+            //
+            this.gemSettingsButton.Location = new Point(128, 12);
+            this.gemSettingsButton.Name = "gemSettingsButton";
+            this.gemSettingsButton.Size = new Size(110, 25);
+            this.gemSettingsButton.Text = "Gem settings";
+            this.gemSettingsButton.Click += new System.EventHandler(this.gemSettingsButton_Click);
+            //
+            // releaseNoteButton
+            //
+            this.releaseNoteButton.Location = new Point(244, 12);
+            this.releaseNoteButton.Name = "releaseNoteButton";
+            this.releaseNoteButton.Size = new Size(110, 25);
+            this.releaseNoteButton.Text = "Release notes";
+            this.releaseNoteButton.Click += new System.EventHandler(this.releaseNoteButton_Click);
+            //
+            // searchGroup
+            //
+            this.searchGroup.Controls.Add(this.searchList);
+            this.searchGroup.Controls.Add(this.addSearchButton);
+            this.searchGroup.Controls.Add(this.editSearchButton);
+            this.searchGroup.Location = new Point(12, 48);
+            this.searchGroup.Name = "searchGroup";
+            this.searchGroup.Size = new Size(300, 220);
+            this.searchGroup.Text = "Trade searches";
+            //
+            // searchList
+            //
+            this.searchList.Location = new Point(10, 20);
+            this.searchList.Name = "searchList";
+            this.searchList.Size = new Size(280, 160);
+            //
+            // addSearchButton
+            //
+            this.addSearchButton.Location = new Point(10, 186);
+            this.addSearchButton.Name = "addSearchButton";
+            this.addSearchButton.Size = new Size(75, 25);
+            this.addSearchButton.Text = "Add";
+            this.addSearchButton.Click += new System.EventHandler(this.addSearchButton_Click);
+            //
+            // editSearchButton
+            //
+            this.editSearchButton.Location = new Point(91, 186);
+            this.editSearchButton.Name = "editSearchButton";
+            this.editSearchButton.Size = new Size(75, 25);
+            this.editSearchButton.Text = "Edit";
+            this.editSearchButton.Click += new System.EventHandler(this.editSearchButton_Click);
+            //
+            // filterLabel
+            //
+            this.filterLabel.AutoSize = true;
+            this.filterLabel.Location = new Point(12, 280);
+            this.filterLabel.Name = "filterLabel";
+            //
+            // Main
+            //
+            this.AutoScaleDimensions = new SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new Size(640, 420);
+            this.Controls.Add(this.lineNotifyButton);
+            this.Controls.Add(this.gemSettingsButton);
+            this.Controls.Add(this.releaseNoteButton);
+            this.Controls.Add(this.searchGroup);
+            this.Controls.Add(this.filterLabel);
+            this.Name = "Main";
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.Text = "JalbeLio";
+            this.searchGroup.ResumeLayout(false);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace JalbeLio.Tests
+{
+    /// <summary>
+    /// Runs the program's own forms in the test process: a working folder of its own (where
+    /// Settings/ is kept), reflection on the forms' private members and a message pump.
+    /// </summary>
+    public abstract class FormTest : IDisposable
+    {
+        protected readonly string WorkFolder = Path.Combine(Path.GetTempPath(), "jalbelio-test-" + Guid.NewGuid().ToString("N"));
+        private readonly string previousFolder = Directory.GetCurrentDirectory();
+
+        protected FormTest()
+        {
+            Directory.CreateDirectory(WorkFolder);
+            Directory.SetCurrentDirectory(WorkFolder);
+        }
+
+        protected static T Get<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        protected static object Call(object target, string name, params object[] args)
+        {
+            return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+        }
+
+        protected static void Click(object target, string handler)
+        {
+            Call(target, handler, target, EventArgs.Empty);
+        }
+
+        /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
+        protected static bool Pump(Func<bool> until, int ms)
+        {
+            var sw = Stopwatch.StartNew();
+            while (sw.ElapsedMilliseconds < ms && !until())
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return until();
+        }
+
+        public virtual void Dispose()
+        {
+            foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                form.Dispose();
+            Directory.SetCurrentDirectory(previousFolder);
+            try { Directory.Delete(WorkFolder, true); } catch { }
+        }
+    }
+}

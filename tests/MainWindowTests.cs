@@ -1,0 +1,194 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace JalbeLio.Tests
+{
+    public class MainWindowTests : FormTest
+    {
+        [Fact]
+        public void LineNotify_SavesTiersAtOnce_AndTokenOnSave_AcrossRestart()
+        {
+            var main = new Main();
+            using (var dialog = new LineNotify(main))
+            {
+                Get<CheckBox>(dialog, "checkBoxMap").Checked = false;
+                Get<CheckBox>(dialog, "checkBoxUnknown").Checked = false;
+                Assert.DoesNotContain(main.CrucibleFilter, f => f.Name == "Unknown");
+                Assert.Contains(main.CrucibleFilter, f => f.Name == "Orib");
+                Get<TextBox>(dialog, "textBox1").Text = "token-1";
+                Click(dialog, "labelSave_Click");
+            }
+
+            var restarted = new Main();
+            Assert.True(restarted.Settings.GetCrucibleTierMap());
+            Assert.True(restarted.Settings.GetCrucibleTierUnknown());
+            Assert.False(restarted.Settings.GetCrucibleTierNova());
+            Assert.Equal("token-1", restarted.Settings.GetLineToken());
+
+            using (var dialog = new LineNotify(restarted))
+            {
+                Assert.False(Get<CheckBox>(dialog, "checkBoxMap").Checked);
+                Click(dialog, "labelSave_Click");
+            }
+            Assert.Equal("", new Main().Settings.GetLineToken());
+        }
+
+        [Fact]
+        public void GemSettings_LoadAndSaveOnClose()
+        {
+            var main = new Main();
+            var dialog = new ChangeGemSettings(main);
+            dialog.Show();
+            Get<ComboBox>(dialog, "comboBoxAltQ").SelectedIndex = 3;
+            Get<ComboBox>(dialog, "comboBoxModifier2").SelectedIndex = 2;
+            dialog.numericDelay.Value = 120;
+            Get<CheckBox>(dialog, "checkBoxActive4").Checked = false;
+            Get<CheckBox>(dialog, "checkBoxManualMouse").Checked = false;
+            dialog.textBoxWheelClick.Text = "Q";
+            dialog.Close();
+
+            var reopened = new ChangeGemSettings(new Main());
+            reopened.Show();
+            Assert.Equal(3, Get<ComboBox>(reopened, "comboBoxAltQ").SelectedIndex);
+            Assert.Equal(2, Get<ComboBox>(reopened, "comboBoxModifier2").SelectedIndex);
+            Assert.Equal(120, reopened.numericDelay.Value);
+            Assert.False(Get<CheckBox>(reopened, "checkBoxActive4").Checked);
+            Assert.True(Get<CheckBox>(reopened, "checkBoxActive5").Checked);
+            Assert.False(Get<CheckBox>(reopened, "checkBoxManualMouse").Checked);
+            Assert.Equal("Q", reopened.textBoxWheelClick.Text);
+            reopened.Close();
+        }
+
+        [Fact]
+        public void ReleaseNote_OpensOnceFromMain_ShowsShippedNotes_CloseClearsInstance()
+        {
+            var main = new Main();
+            Click(main, "releaseNoteButton_Click");
+            var note = ReleaseNote.Instance;
+            Assert.NotNull(note);
+            Click(main, "releaseNoteButton_Click");
+            Assert.Same(note, ReleaseNote.Instance);
+            Assert.Contains("JalbeLio", note.releaseNoteTextBox.Text);
+            Assert.Equal(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReleaseNotes.txt")).Replace("\r", ""), note.releaseNoteTextBox.Text.Replace("\r", ""));
+            Click(note, "CloseButton_Click");
+            Assert.Null(ReleaseNote.Instance);
+        }
+
+        [Fact]
+        public void ShowMsg_FitsMaxWidth_FadesIn_HidesAfterTime_OneAtATime()
+        {
+            var first = new ShowMsg("A long message that has to wrap over several lines to fit the width it is given.", true, 200, 80, 400);
+            Assert.True(first.Width <= 200);
+            Assert.True(first.Height > first.MeasureText("x").Height);
+            first.Show();
+            Assert.True(Pump(() => Math.Abs(first.Opacity - 0.8) < 0.01, 2000), "fades in to the opacity given");
+            Assert.True(Pump(() => first.IsDisposed, 3000), "hides after the time given");
+
+            var second = new ShowMsg("one", false, 0, 0, 5000);
+            second.Show();
+            var third = new ShowMsg("two", false, 0, 0, 5000);
+            Assert.True(second.IsDisposed);
+            third.Show();
+            Assert.False(third.IsDisposed);
+        }
+
+        [Fact]
+        public void Main_TellsOfASettingsFileThatCannotBeWritten()
+        {
+            var main = new Main();
+            Directory.CreateDirectory(Path.Combine(WorkFolder, "Settings", "settings.json"));
+            main.Settings.SetLineToken("x");
+            Assert.Contains(Application.OpenForms.Cast<Form>(), f => f is ShowMsg msg && msg.LabelInfo.Text.StartsWith("Settings could not be saved"));
+        }
+
+        [Fact]
+        public void Theme_AppliesToMainAndItsDialogs()
+        {
+            var main = new Main();
+            Assert.Equal(Color.FromArgb(30, 30, 30).ToArgb(), main.BackColor.ToArgb());
+            var group = Get<MyGroupBox>(main, "searchGroup");
+            Assert.Equal(UiTheme.AppBackground, group.AppBackground);
+            Assert.Equal(UiTheme.AppInputTextAndBorderColor, group.InputTextAndBorderColor);
+        }
+
+        [Fact]
+        public void SearchEditor_EmptyUrlKeepsOpen_CloneModePostsUpdate_NothingWrittenBeforeOk()
+        {
+            var config = new TradeSearchConfig { Name = "s", League1 = "Standard", LocalUrl = "https://www.pathofexile.com/trade/search/Standard/AbC123", PublicUrl = "https://p/1", CloneLocal = "https://old/l", ClonePublic = "https://old/p" };
+            var editor = new SearchEditor(config);
+            editor.Show();
+            Pump(() => Get<Button>(editor, "_BtnOk").Text == "Post Update", 2000);
+            Assert.Equal("Post Update", Get<Button>(editor, "_BtnOk").Text);
+            Get<TextBox>(editor, "_LocalUrl").Text = "https://www.pathofexile.com/trade/search/Hardcore/NeW456";
+            Get<TextBox>(editor, "_PublicUrl").Text = "";
+            Click(editor, "OkButton_Click");
+            Assert.Equal(DialogResult.OK, editor.DialogResult);
+            Assert.Equal("NeW456", config.QueryId);
+            Assert.Equal("Hardcore", config.League);
+            Assert.Equal("https://www.pathofexile.com/trade/search/Standard/AbC123", config.CloneLocal);
+
+            var fresh = new TradeSearchConfig();
+            var empty = new SearchEditor(fresh);
+            empty.Show();
+            Get<TextBox>(empty, "_PublicUrl").Text = "https://p/2";
+            var closer = new Timer { Interval = 300 };
+            closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f.Text == "Fejl") f.Close(); };
+            closer.Start();
+            Click(empty, "OkButton_Click");
+            closer.Stop();
+            Assert.Equal(DialogResult.None, empty.DialogResult);
+            Assert.Null(fresh.PublicUrl);
+
+            new Main().Settings.SetTradeSearches(new System.Collections.Generic.List<TradeSearchConfig> { config });
+            Assert.Equal("s (Hardcore)", Get<ListBox>(new Main(), "searchList").Items[0].ToString());
+        }
+
+        [Fact]
+        public void EventsPause_ClickHandlerSkippedDuringPause_AndRunsAfter()
+        {
+            var button = new Button();
+            int clicks = 0;
+            button.Click += (s, e) => clicks++;
+
+            var suppressor = button.SuppressEvents("Click");
+            button.PerformClick();
+            Assert.Equal(0, clicks);
+            suppressor.RestoreEvents("Click");
+            button.PerformClick();
+            Assert.Equal(1, clicks);
+
+            button.Pause("Click", 100);
+            button.PerformClick();
+            Assert.Equal(1, clicks);
+            Pump(() => false, 400);
+            button.PerformClick();
+            Assert.Equal(2, clicks);
+
+            var all = button.SuppressAllEvents();
+            button.PerformClick();
+            all.RestoreAll();
+            all.RestoreAll();
+            button.PerformClick();
+            Assert.Equal(3, clicks);
+
+            new EventTimers().PauseEvent(button, "Click", 100);
+            button.PerformClick();
+            Pump(() => false, 400);
+            button.PerformClick();
+            Assert.Equal(4, clicks);
+        }
+
+        [Fact]
+        public void Clipboard_SetReadBack_ClearedIsGone()
+        {
+            ClipboardAPI.SetText("whisper ☆ text");
+            Assert.Equal("whisper ☆ text", ClipboardAPI.GetText(ClipboardAPI.CF_UNICODETEXT));
+            ClipboardAPI.ClearText();
+            Assert.Null(ClipboardAPI.GetText(ClipboardAPI.CF_UNICODETEXT));
+        }
+    }
+}
