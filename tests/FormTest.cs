@@ -19,6 +19,9 @@ namespace JalbeLio.Tests
         {
             Directory.CreateDirectory(WorkFolder);
             Directory.SetCurrentDirectory(WorkFolder);
+            // Each test gets the window context WinForms installs afresh, not one left on this
+            // thread by an earlier test.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
         }
 
         protected static T Get<T>(object target, string name)

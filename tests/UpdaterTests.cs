@@ -41,7 +41,7 @@ namespace JalbeLio.Tests
             using (var run = new ProgramRun())
             {
                 File.WriteAllText(run.PathOf("readme.txt"), "old");
-                MakeArchive(run.PathOf("PBUpdate.zip"), ("readme.txt", Encoding.UTF8.GetBytes("new")), ("big.bin", new byte[600 * 1024 * 1024]));
+                MakeArchive(run.PathOf("PBUpdate.zip"), ("readme.txt", Encoding.UTF8.GetBytes("new")), ("big.bin", new byte[950 * 1024 * 1024]));
 
                 run.Start("Updater.exe", "JalbeLio.exe");
                 string window = null;

@@ -5,6 +5,11 @@ namespace JalbeLio
 {
     public partial class Main
     {
+        /// <summary>
+        /// UiTheme keeps buttons of this colour as primary buttons: green with white text.
+        /// </summary>
+        private static readonly Color PrimaryButtonColor = Color.FromArgb(44, 110, 73);
+
         private Button lineNotifyButton;
         private Button gemSettingsButton;
         private Button releaseNoteButton;
@@ -13,6 +18,9 @@ namespace JalbeLio
         private Button addSearchButton;
         private Button editSearchButton;
         private Label filterLabel;
+        private Button startMonitorButton;
+        private Button stopMonitorButton;
+        private TextBox logBox;
 
         private void InitializeComponent()
         {
@@ -24,12 +32,16 @@ namespace JalbeLio
             this.addSearchButton = new Button();
             this.editSearchButton = new Button();
             this.filterLabel = new Label();
+            this.startMonitorButton = new Button();
+            this.stopMonitorButton = new Button();
+            this.logBox = new TextBox();
             this.searchGroup.SuspendLayout();
             this.SuspendLayout();
             //
             // lineNotifyButton
             //
             this.lineNotifyButton.Location = new Point(12, 12);
+            this.lineNotifyButton.BackColor = PrimaryButtonColor;
             this.lineNotifyButton.Name = "lineNotifyButton";
             this.lineNotifyButton.Size = new Size(110, 25);
             this.lineNotifyButton.Text = "LINE Notify";
@@ -38,6 +50,7 @@ namespace JalbeLio
             // gemSettingsButton
             //
             this.gemSettingsButton.Location = new Point(128, 12);
+            this.gemSettingsButton.BackColor = PrimaryButtonColor;
             this.gemSettingsButton.Name = "gemSettingsButton";
             this.gemSettingsButton.Size = new Size(110, 25);
             this.gemSettingsButton.Text = "Gem settings";
@@ -46,6 +59,7 @@ namespace JalbeLio
             // releaseNoteButton
             //
             this.releaseNoteButton.Location = new Point(244, 12);
+            this.releaseNoteButton.BackColor = PrimaryButtonColor;
             this.releaseNoteButton.Name = "releaseNoteButton";
             this.releaseNoteButton.Size = new Size(110, 25);
             this.releaseNoteButton.Text = "Release notes";
@@ -66,10 +80,13 @@ namespace JalbeLio
             this.searchList.Location = new Point(10, 20);
             this.searchList.Name = "searchList";
             this.searchList.Size = new Size(280, 160);
+            this.searchList.FormattingEnabled = true;
+            this.searchList.Format += new ListControlConvertEventHandler(this.searchList_Format);
             //
             // addSearchButton
             //
             this.addSearchButton.Location = new Point(10, 186);
+            this.addSearchButton.BackColor = PrimaryButtonColor;
             this.addSearchButton.Name = "addSearchButton";
             this.addSearchButton.Size = new Size(75, 25);
             this.addSearchButton.Text = "Add";
@@ -78,6 +95,7 @@ namespace JalbeLio
             // editSearchButton
             //
             this.editSearchButton.Location = new Point(91, 186);
+            this.editSearchButton.BackColor = PrimaryButtonColor;
             this.editSearchButton.Name = "editSearchButton";
             this.editSearchButton.Size = new Size(75, 25);
             this.editSearchButton.Text = "Edit";
@@ -89,6 +107,33 @@ namespace JalbeLio
             this.filterLabel.Location = new Point(12, 280);
             this.filterLabel.Name = "filterLabel";
             //
+            // startMonitorButton
+            //
+            this.startMonitorButton.Location = new Point(324, 68);
+            this.startMonitorButton.BackColor = PrimaryButtonColor;
+            this.startMonitorButton.Name = "startMonitorButton";
+            this.startMonitorButton.Size = new Size(140, 25);
+            this.startMonitorButton.Text = "Start monitoring";
+            this.startMonitorButton.Click += new System.EventHandler(this.startMonitorButton_Click);
+            //
+            // stopMonitorButton
+            //
+            this.stopMonitorButton.Location = new Point(474, 68);
+            this.stopMonitorButton.BackColor = PrimaryButtonColor;
+            this.stopMonitorButton.Name = "stopMonitorButton";
+            this.stopMonitorButton.Size = new Size(140, 25);
+            this.stopMonitorButton.Text = "Stop monitoring";
+            this.stopMonitorButton.Click += new System.EventHandler(this.stopMonitorButton_Click);
+            //
+            // logBox
+            //
+            this.logBox.Location = new Point(324, 100);
+            this.logBox.Multiline = true;
+            this.logBox.Name = "logBox";
+            this.logBox.ReadOnly = true;
+            this.logBox.ScrollBars = ScrollBars.Vertical;
+            this.logBox.Size = new Size(304, 300);
+            //
             // Main
             //
             this.AutoScaleDimensions = new SizeF(6F, 13F);
@@ -99,6 +144,9 @@ namespace JalbeLio
             this.Controls.Add(this.releaseNoteButton);
             this.Controls.Add(this.searchGroup);
             this.Controls.Add(this.filterLabel);
+            this.Controls.Add(this.startMonitorButton);
+            this.Controls.Add(this.stopMonitorButton);
+            this.Controls.Add(this.logBox);
             this.Name = "Main";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "JalbeLio";
