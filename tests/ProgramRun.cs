@@ -69,7 +69,7 @@ namespace JalbeLio.Tests
         /// <summary>Id of the first X window whose title holds the text, or null.</summary>
         public static string FindWindow(string title)
         {
-            var p = Process.Start(new ProcessStartInfo("xdotool", "search --name \"" + title + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
+            var p = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name \"" + title + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
             var text = p.StandardOutput.ReadToEnd().Trim();
             p.WaitForExit();
             return text.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0);

@@ -41,13 +41,17 @@ namespace JalbeLio.Tests
             using (var run = new ProgramRun())
             {
                 File.WriteAllText(run.PathOf("readme.txt"), "old");
-                MakeArchive(run.PathOf("PBUpdate.zip"), ("readme.txt", Encoding.UTF8.GetBytes("new")), ("big.bin", new byte[950 * 1024 * 1024]));
+                MakeArchive(run.PathOf("PBUpdate.zip"), ("readme.txt", Encoding.UTF8.GetBytes("new")), ("big.bin", new byte[200 * 1024 * 1024]));
+                // A JalbeLio process that stays listed after it is killed (a zombie, never reaped
+                // by its parent) keeps the updater in its closing step for about six seconds.
+                File.Copy("/bin/true", run.PathOf("JalbeLio"));
+                System.Diagnostics.Process.Start("sh", "-c \"'" + run.PathOf("JalbeLio") + "' & exec sleep 15\"");
 
                 run.Start("Updater.exe", "JalbeLio.exe");
                 string window = null;
-                Assert.True(ProgramRun.WaitFor(() => (window = ProgramRun.FindWindow("JalbeLio")) != null, 20000));
+                Assert.True(ProgramRun.WaitFor(() => (window = ProgramRun.FindWindow("^JalbeLio [^ -~]+$")) != null, 20000));
                 // The cancel button of the 120-dpi layout, as Mono scales it to 96 dpi.
-                ProgramRun.Click(window, 400, 219);
+                ProgramRun.Click(window, 400, 210);
 
                 Assert.True(run.Process.WaitForExit(30000));
                 Assert.Equal("old", File.ReadAllText(run.PathOf("readme.txt")));

@@ -18,6 +18,7 @@ namespace JalbeLio
         private Button addSearchButton;
         private Button editSearchButton;
         private Label filterLabel;
+        private Button loginButton;
         private Button startMonitorButton;
         private Button stopMonitorButton;
         private TextBox logBox;
@@ -32,6 +33,7 @@ namespace JalbeLio
             this.addSearchButton = new Button();
             this.editSearchButton = new Button();
             this.filterLabel = new Label();
+            this.loginButton = new Button();
             this.startMonitorButton = new Button();
             this.stopMonitorButton = new Button();
             this.logBox = new TextBox();
@@ -107,6 +109,15 @@ namespace JalbeLio
             this.filterLabel.Location = new Point(12, 280);
             this.filterLabel.Name = "filterLabel";
             //
+            // loginButton
+            //
+            this.loginButton.BackColor = PrimaryButtonColor;
+            this.loginButton.Location = new Point(360, 12);
+            this.loginButton.Name = "loginButton";
+            this.loginButton.Size = new Size(110, 25);
+            this.loginButton.Text = "Log in";
+            this.loginButton.Click += new System.EventHandler(this.loginButton_Click);
+            //
             // startMonitorButton
             //
             this.startMonitorButton.Location = new Point(324, 68);
@@ -144,6 +155,7 @@ namespace JalbeLio
             this.Controls.Add(this.releaseNoteButton);
             this.Controls.Add(this.searchGroup);
             this.Controls.Add(this.filterLabel);
+            this.Controls.Add(this.loginButton);
             this.Controls.Add(this.startMonitorButton);
             this.Controls.Add(this.stopMonitorButton);
             this.Controls.Add(this.logBox);

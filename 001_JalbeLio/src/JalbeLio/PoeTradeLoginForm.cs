@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
 using Newtonsoft.Json;
-using JalbeLio.Globalization;
 using JalbeLio.Properties;
-using JalbeLio.Structures;
 
 namespace JalbeLio
 {
@@ -56,14 +54,120 @@ namespace JalbeLio
         }
 
         public PoeTradeLoginForm()
+            : this(true, null)
         {
         }
 
         public PoeTradeLoginForm(bool silent, Main mainForm)
         {
             SilentMode = silent;
+            InitializeComponent();
+            Shown += async (sender, e) => await InitializeWebViewAsync();
+            FormClosing += (sender, e) =>
+            {
+                _isClosing = true;
+                // Closed before the session was read: the login did not happen.
+                ReportLogin(false);
+            };
         }
 
         public event Action<bool> LoginCompleted;
+
+        private static string LoginUrl => SiteAddresses.Resolve("https://www.pathofexile.com/login");
+
+        private static string SiteUrl => SiteAddresses.Resolve("https://www.pathofexile.com/");
+
+        private async System.Threading.Tasks.Task InitializeWebViewAsync()
+        {
+            try
+            {
+                Directory.CreateDirectory(WebView2DataFolder);
+                CoreWebView2Environment environment = await CoreWebView2Environment.CreateAsync(null, WebView2DataFolder);
+                await _webView.EnsureCoreWebView2Async(environment);
+                _webViewReady = true;
+                _webView.CoreWebView2.NavigationStarting += (sender, e) => _isNavigating = true;
+                _webView.CoreWebView2.NavigationCompleted += async (sender, e) =>
+                {
+                    _isNavigating = false;
+                    await ReadCookiesAsync();
+                };
+                _state = "login";
+                _webView.CoreWebView2.Navigate(LoginUrl);
+            }
+            catch (Exception)
+            {
+                // No browser can be had (the WebView2 runtime is missing): the login fails.
+                ReportLogin(false);
+                Close();
+            }
+        }
+
+        /// <summary>
+        /// Once the site has set the session cookie the user is logged in: the session values are
+        /// kept, the login is reported and the form closes.
+        /// </summary>
+        private async System.Threading.Tasks.Task ReadCookiesAsync()
+        {
+            if (!_webViewReady || _cookiesExtracted || _isClosing)
+            {
+                return;
+            }
+            var cookies = await _webView.CoreWebView2.CookieManager.GetCookiesAsync(SiteUrl);
+            var container = new CookieContainer();
+            foreach (CoreWebView2Cookie cookie in cookies)
+            {
+                container.Add(cookie.ToSystemNetCookie());
+                if (cookie.Name == "POESESSID") PoeSessionId = cookie.Value;
+                if (cookie.Name == "cf_clearance") CfClearance = cookie.Value;
+                if (cookie.Name == "POETOKEN") PoeToken = cookie.Value;
+            }
+            if (string.IsNullOrEmpty(PoeSessionId))
+            {
+                return;
+            }
+            CookieContainer = container;
+            _cookiesExtracted = true;
+            _state = "done";
+            ReportLogin(true);
+            Close();
+        }
+
+        private void ReportLogin(bool success)
+        {
+            if (_loginReported)
+            {
+                return;
+            }
+            _loginReported = true;
+            LoginCompleted?.Invoke(success);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new Container();
+            _webView = new WebView2();
+            ((ISupportInitialize)_webView).BeginInit();
+            SuspendLayout();
+            _webView.Dock = DockStyle.Fill;
+            _webView.Name = "_webView";
+            AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            AutoScaleMode = AutoScaleMode.Font;
+            ClientSize = new System.Drawing.Size(900, 700);
+            Controls.Add(_webView);
+            Name = "PoeTradeLoginForm";
+            StartPosition = FormStartPosition.CenterScreen;
+            Text = "Log in to the trade site";
+            ((ISupportInitialize)_webView).EndInit();
+            ResumeLayout(false);
+        }
     }
 }
