@@ -2,7 +2,10 @@
 // - the trade site: the live search WebSocket per league and query id (refused without the
 //   POESESSID cookie) and the fetch call for the listings it announces. Listings are added at
 //   run time: POST /stub/trade/{league}/{queryId} with the listing's JSON.
-// Nothing is answered from a fixed list: every answer comes from what was given to it.
+// - the web API, the trade data and the price site: seasons, leagues, rule sets, ladders,
+//   public stash pages, trade leagues and stats and item prices, all read from data/webapi.json
+//   and filtered the way each call asks.
+// Nothing is answered from a fixed list: every answer comes from what it holds or was given.
 using System.Collections.Concurrent;
 using System.Net.WebSockets;
 using System.Text;
@@ -70,6 +73,68 @@ app.MapPost("/stub/trade/{league}/{queryId}/drop", async (string league, string 
         await pair.Key.CloseOutputAsync(WebSocketCloseStatus.EndpointUnavailable, "dropped", CancellationToken.None);
     return Results.Ok();
 });
+
+// The web API, trade data and price site, from the data file.
+var web = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "webapi.json"))).AsObject();
+JsonNode Find(string list, Func<JsonNode, bool> match) => web[list].AsArray().FirstOrDefault(match);
+IResult Json(JsonNode node) => node == null ? Results.NotFound() : Results.Text(node.ToJsonString(), "application/json");
+JsonObject Pick(JsonNode from, params string[] keys)
+{
+    var picked = new JsonObject();
+    foreach (var key in keys)
+        if (from[key] != null) picked[key] = from[key].DeepClone();
+    return picked;
+}
+
+app.MapPost("/pvp/seasons", () => Json(new JsonObject { ["seasons"] = web["seasons"].DeepClone() }));
+app.MapPost("/pvp/seasons/{id}", (string id) =>
+{
+    var season = Find("seasons", s => (string)s["id"] == id);
+    return season == null ? Results.NotFound() : Json(new JsonObject { ["season"] = season.DeepClone(), ["stats"] = season["stats"]?.DeepClone() ?? new JsonArray() });
+});
+app.MapPost("/leagues", (string type, string season, string realm) =>
+{
+    var result = new JsonArray();
+    foreach (var league in web["leagues"].AsArray())
+        if ((realm == null || (string)league["realm"] == realm) && (string.IsNullOrEmpty(type) || (string)league["type"] == type) && (string.IsNullOrEmpty(season) || (string)league["season"] == season))
+            result.Add(league.DeepClone());
+    return Json(new JsonObject { ["result"] = result });
+});
+app.MapPost("/leagues/{id}", (string id, string realm) =>
+{
+    var league = Find("leagues", l => (string)l["id"] == id && (string)l["realm"] == (realm ?? "pc"));
+    if (league == null) return Results.NotFound();
+    var reply = Pick(league, "realtime", "event", "startAt", "endAt", "rules");
+    reply["league"] = Pick(league, "id", "description", "category", "delveEvent");
+    return Json(reply);
+});
+app.MapPost("/leagues/{id}/league", (string id, string realm) =>
+{
+    var league = Find("leagues", l => (string)l["id"] == id && (string)l["realm"] == (realm ?? "pc"));
+    return league == null ? Results.NotFound() : Json(new JsonObject { ["league"] = Pick(league, "id", "description"), ["ladder"] = new JsonObject { ["total"] = 0, ["entries"] = new JsonArray() } });
+});
+app.MapPost("/leagueRuleSets", () => Json(web["ruleSets"].DeepClone()));
+app.MapPost("/leagueRuleSets/{id}", (string id) =>
+{
+    var ruleSet = Find("ruleSets", r => (string)r["id"] == id);
+    return ruleSet == null ? Results.NotFound() : Json(new JsonObject { ["leagueRuleSet"] = Pick(ruleSet, "id", "realtime", "custom", "modifiable", "baseRuleSetId"), ["rules"] = ruleSet["rules"].DeepClone() });
+});
+app.MapPost("/public-stash-tabs", (string id) => Json(web["stashPages"][id ?? ""]?.DeepClone()));
+app.MapGet("/api/trade/data/leagues", () => Json(new JsonObject { ["result"] = web["tradeLeagues"].DeepClone() }));
+app.MapGet("/api/trade/data/stats", () => Json(new JsonObject { ["result"] = web["tradeStats"].DeepClone() }));
+app.MapGet("/api", (string l) => Json(web["prices"][l ?? ""]?.DeepClone() ?? new JsonObject { ["error"] = 1, ["error_msg"] = "unknown item" }));
+
+// Replies of a given status, with the body given (or none), and a reply that comes late: for
+// the client's handling of error replies and timeouts.
+app.MapMethods("/stub/status/{code}", new[] { "GET", "POST" }, async (HttpContext context, int code, [Microsoft.AspNetCore.Mvc.FromQuery] string body) =>
+{
+    var bytes = Encoding.UTF8.GetBytes(body ?? "");
+    context.Response.StatusCode = code;
+    context.Response.ContentType = "application/json";
+    context.Response.ContentLength = bytes.Length;
+    await context.Response.Body.WriteAsync(bytes);
+});
+app.MapGet("/stub/slow/{ms}", async (int ms) => { await Task.Delay(ms); return Results.Text("{}", "application/json"); });
 
 app.Run();
 

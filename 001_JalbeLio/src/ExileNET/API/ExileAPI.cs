@@ -146,7 +146,8 @@ namespace ExileNET.API
 
 			JObject re = JsonParser.Parse(await request.GetResponseAsync());
 
-			foreach (var child in re.Children())
+			// The site answers with one price object.
+			foreach (var child in new JToken[] { re })
 			{
 				// Missing "max" or "min" values become 0, so a zero price can also mean the field
 				// was absent.
@@ -173,7 +174,7 @@ namespace ExileNET.API
 			StreamReader sr = null;
 			try
 			{
-				httpWebRequest = ((HttpWebRequest)WebRequest.Create(Url));
+				httpWebRequest = ((HttpWebRequest)WebRequest.Create(JalbeLio.SiteAddresses.Resolve(Url)));
 				httpWebRequest.Referer = "https://www.poeprices.info/";
 				httpWebRequest.ContentType = "application/x-www-form-urlencoded";
 				httpWebRequest.Method = "GET";

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
+using ExileNET.Enums;
+using ExileNET.Extensions;
+using Newtonsoft.Json.Linq;
 namespace ExileNET.Networking
 {
     /// <summary>
@@ -15,6 +18,14 @@ namespace ExileNET.Networking
 
         readonly string url;
 
+        readonly string accessToken;
+
+        readonly string userAgent;
+
+        HttpMethod method = HttpMethod.Get;
+
+        readonly List<string> contentTypes = new List<string>();
+
         #endregion Private Fields
 
         #region Constructors
@@ -25,6 +36,18 @@ namespace ExileNET.Networking
         public Request(string url)
         {
             this.url = url;
+        }
+
+        /// <summary>
+        ///     A request to one address that sends the access token (when there is one) and the user
+        ///     agent. The address's host comes from the program's configuration.
+        /// </summary>
+        public Request(string accessToken, string userAgent, string url)
+        {
+            this.accessToken = accessToken;
+            this.userAgent = userAgent;
+            this.url = JalbeLio.SiteAddresses.Resolve(url);
+            URL = this.url;
         }
 
         #endregion Constructors
@@ -111,6 +134,7 @@ namespace ExileNET.Networking
             {
                 request.Headers = collection;
             }
+            ApplyHeaders(request);
 
             // On failure Response stays empty, because an error body is never read.
             var responseStatus = 0;
@@ -169,6 +193,7 @@ namespace ExileNET.Networking
             {
                 request.Headers = collection;
             }
+            ApplyHeaders(request);
 
             var parameters = data.ToFormURLEncoded();
             // Disposing the writer closes the request stream, which must happen before
@@ -212,6 +237,69 @@ namespace ExileNET.Networking
             Status = responseStatus;
             Response = responseString;
             HeaderCollection = responseHeaderCollection;
+        }
+
+        public void SetMethod(HttpMethod method)
+        {
+            this.method = method;
+        }
+
+        /// <summary>
+        ///     Adds a content type that the reply may have (the Accept header).
+        /// </summary>
+        public void AppendContentType(ContentType contentType)
+        {
+            contentTypes.Add(contentType == ContentType.Json ? "application/json" : "application/x-www-form-urlencoded");
+        }
+
+        /// <summary>
+        ///     Sends the request with Query and gives the reply's body; a reply that is not a
+        ///     success throws a WebException with its status.
+        /// </summary>
+        public async Task<string> GetResponseAsync()
+        {
+            if (method == HttpMethod.Post)
+            {
+                await Query(url, new Dictionary<string, string>());
+            }
+            else
+            {
+                await Query(url);
+            }
+            if (Status < 200 || Status > 299)
+            {
+                throw new WebException("The request to " + url + " failed with status " + Status + ".");
+            }
+            return Response;
+        }
+
+        public async Task<JObject> GetJsonObjectAsync()
+        {
+            return JObject.Parse(await GetResponseAsync());
+        }
+
+        public async Task<JArray> GetJsonArrayAsync()
+        {
+            return JArray.Parse(await GetResponseAsync());
+        }
+
+        /// <summary>
+        ///     The token, user agent and content types of this request.
+        /// </summary>
+        void ApplyHeaders(HttpWebRequest request)
+        {
+            if (!string.IsNullOrEmpty(accessToken))
+            {
+                request.Headers[HttpRequestHeader.Authorization] = "Bearer " + accessToken;
+            }
+            if (!string.IsNullOrEmpty(userAgent))
+            {
+                request.UserAgent = userAgent;
+            }
+            if (contentTypes.Count > 0)
+            {
+                request.Accept = string.Join(", ", contentTypes);
+            }
         }
 
         #endregion Public Methods

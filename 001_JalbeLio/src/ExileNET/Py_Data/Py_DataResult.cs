@@ -15,6 +15,19 @@ namespace ExileNET.Py_Data
                 ResultEntriess.Add(new py_data_ResultEntries(u));
         }
 
+        /// <summary>
+        /// One price of the price site, filled through currency, max and min.
+        /// </summary>
+        public Py_DataResult()
+        {
+        }
+
+        public string currency { get; internal set; }
+
+        public double max { get; internal set; }
+
+        public double min { get; internal set; }
+
         public string Label { get; internal set; }
 
         public List<py_data_ResultEntries> ResultEntriess { get; internal set; }

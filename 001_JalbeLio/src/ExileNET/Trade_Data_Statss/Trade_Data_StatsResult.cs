@@ -13,6 +13,19 @@ namespace ExileNET.Trade_Data_Statss
             ResultEntriess = (from u in jsonResult["entries"] select new trade_data_statsResultEntries((JObject)u)).ToList();
         }
 
+        /// <summary>
+        /// One stat entry, filled through id, text and type.
+        /// </summary>
+        public Trade_Data_StatsResult()
+        {
+        }
+
+        public string id { get; internal set; }
+
+        public string text { get; internal set; }
+
+        public string type { get; internal set; }
+
         public string Label { get; internal set; }
 
         public List<trade_data_statsResultEntries> ResultEntriess { get; internal set; }

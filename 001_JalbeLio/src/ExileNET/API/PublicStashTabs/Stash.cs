@@ -7,14 +7,7 @@ namespace ExileNET.API.PublicStashTabs {
     using global::System.Linq;
     using global::Newtonsoft.Json;
     using global::Newtonsoft.Json.Linq;
-    using global::ExileNET.Internal.Webserver;
     using global::ExileNET.API;
-    using global::ExileNET.PathOfExileAPI;
-    using global::ExileNET.Events.PathOfExileAPI.OAuthReceiverEvents;
-    using global::ExileNET.Events.PathOfExileAPI.LadderEvents;
-    using global::ExileNET.Events.PathOfExileAPI.CharacterEvents;
-    using global::ExileNET.Events.PathOfExileAPI.StashTabEvents;
-    using global::ExileNET.Internal;
     using global::ExileNET.Extensions;
 
     /// <summary>
@@ -34,6 +27,14 @@ namespace ExileNET.API.PublicStashTabs {
         /// </summary>
         /// <param name="a">response object</param>
         public Stash(JObject a) {
+            this.nextChangeId = a["next_change_id"]?.ToObject<string>();
+            this.entries = a["stashes"]?.Select(i => global::ExileNET.Utilities.Parsers.JsonObjectParser.PublicStashParser(i)).ToList();
+        }
+
+        /// <summary>
+        /// An empty page, filled through its properties.
+        /// </summary>
+        public Stash() {
         }
         /// <summary>
         /// Gets the id of the new next stashtab
@@ -53,6 +54,13 @@ namespace ExileNET.API.PublicStashTabs {
             // every other holder of this page.
             get => this.entries;
             // Replaces the list reference; a list handed out earlier is not updated.
+            internal set => this.entries = value;
+        }
+        /// <summary>
+        /// The same list as Entries.
+        /// </summary>
+        public List<StashTab> Stashes {
+            get => this.entries;
             internal set => this.entries = value;
         }
     }

@@ -8,15 +8,8 @@ namespace ExileNET.API.PublicStashTabs {
     using global::System.Linq;
     using global::Newtonsoft.Json;
     using global::Newtonsoft.Json.Linq;
-    using global::ExileNET.Internal.Webserver;
     using global::ExileNET.API.Items;
     using global::ExileNET.API;
-    using global::ExileNET.PathOfExileAPI;
-    using global::ExileNET.Events.PathOfExileAPI.OAuthReceiverEvents;
-    using global::ExileNET.Events.PathOfExileAPI.LadderEvents;
-    using global::ExileNET.Events.PathOfExileAPI.CharacterEvents;
-    using global::ExileNET.Events.PathOfExileAPI.StashTabEvents;
-    using global::ExileNET.Internal;
     using global::ExileNET.Extensions;
 
     /// <summary>

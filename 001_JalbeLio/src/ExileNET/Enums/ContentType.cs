@@ -1,0 +1,11 @@
+namespace ExileNET.Enums
+{
+    /// <summary>
+    /// Content types a request accepts in its reply.
+    /// </summary>
+    public enum ContentType
+    {
+        Json,
+        FormData
+    }
+}

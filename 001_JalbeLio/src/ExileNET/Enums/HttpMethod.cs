@@ -1,0 +1,8 @@
+namespace ExileNET.Enums
+{
+    public enum HttpMethod
+    {
+        Get,
+        Post
+    }
+}
