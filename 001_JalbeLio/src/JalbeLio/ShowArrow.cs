@@ -19,6 +19,15 @@ namespace JalbeLio
         private DxOverlay _directxPOEOverlay;
         private Main _main;
         public ConcurrentBag<ArrowItem> Arrows;
+
+        /// <summary>
+        /// The overlay's inset from the game window's edges, and its open state, as DxOverlay
+        /// reads them.
+        /// </summary>
+        public int ExAr = 35;
+        public int EyAr = 35;
+        public ShowText toedit = new ShowText { OvelayOpen = true };
+        public readonly OverlayArea ovGraphics = new OverlayArea();
         private IContainer components;
         private Panel panel1;
         private Timer timer1;
@@ -36,13 +45,13 @@ namespace JalbeLio
         public ShowArrow(Main _main, ConcurrentBag<ArrowItem> a)
         {
             InitializeComponent();
-            _directxPOEOverlay = new DxOverlay();
             this._main = _main;
             this.Arrows = a;
-            _directxPOEOverlay.Size = _main.Size;
-            _directxPOEOverlay.Max_Frames = 144;
-            _directxPOEOverlay.BackGroundColor = new RawColorBGRA(1, 2, 2, 0);
-            _directxPOEOverlay.OnRender += RenderArrows;
+            // The overlay starts over the game window's bounds less the inset, clears to
+            // transparent each frame and renders 144 times a second.
+            _directxPOEOverlay = new DxOverlay(_main, this);
+            _directxPOEOverlay.timer.Interval = 1000 / 144;
+            _directxPOEOverlay.CustomRender += RenderArrows;
             ResizeEnd += (sender, e) => UpdateOverlaySize();
         }
 
@@ -75,8 +84,7 @@ namespace JalbeLio
             Size overlaySize = new Size(Main.GetGameBounds().Width - 70, Main.GetGameBounds().Height - 70);
             Location = new Point(35, 35);
             Size = overlaySize;
-            _directxPOEOverlay.SetSize(overlaySize.Width, overlaySize.Height);
-            _directxPOEOverlay.SetSize(overlaySize.Width, overlaySize.Height);
+            _directxPOEOverlay.OnUpdate(ExAr, EyAr, overlaySize.Width, overlaySize.Height);
             Location = new Point(35, 35);
         }
 
@@ -106,6 +114,18 @@ namespace JalbeLio
             }
         }
 
+        /// <summary>
+        /// The game window's bounds less an inset on every side.
+        /// </summary>
+        public class OverlayArea
+        {
+            public Rectangle v(int insetX, int insetY)
+            {
+                Rectangle game = Main.GetGameBounds();
+                return new Rectangle(insetX, insetY, game.Width - 2 * insetX, game.Height - 2 * insetY);
+            }
+        }
+
         private void CloseOverlay(object sender, EventArgs e)
         {
             Close();
@@ -115,6 +135,7 @@ namespace JalbeLio
         {
             if (disposing)
             {
+                toedit.OvelayOpen = false;
                 if (components != null)
                 {
                     components.Dispose();
