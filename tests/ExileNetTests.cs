@@ -84,10 +84,10 @@ namespace JalbeLio.Tests
         {
             Assert.Equal(new[] { "Standard", "Hardcore", "Keepers" }, (await api.GetLeaguesAsync()).Select(l => l.Id));
             var season = await api.GetLeaguesAsync("Keepers");
-            Assert.Equal(new[] { "Keepers", "Race Event" }, season.Select(l => l.Id));
+            Assert.Equal(new[] { "Keepers", "Race Event", "HCSSF Keepers", "SSF Keepers" }, season.Select(l => l.Id));
             Assert.True(season[1].Event);
             Assert.Equal(new[] { "NoParties" }, season[1].RuleSetIds);
-            Assert.Equal(4, (await api.GetLeaguesAsyncx()).Count);
+            Assert.Equal(6, (await api.GetLeaguesAsyncx()).Count);
             Assert.Single(await api.GetLeaguesAsyncx(ExileNET.Enums.Platform.Xbox));
 
             var hardcore = await api.GetLeagueAsync("Hardcore");

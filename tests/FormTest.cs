@@ -15,6 +15,25 @@ namespace JalbeLio.Tests
         protected readonly string WorkFolder = Path.Combine(Path.GetTempPath(), "jalbelio-test-" + Guid.NewGuid().ToString("N"));
         private readonly string previousFolder = Directory.GetCurrentDirectory();
 
+        /// <summary>
+        /// Mono's window context posts every continuation to one hidden control, made on the
+        /// first thread that needs it; a thread of its own keeps that control's messages running,
+        /// as the program's one window thread does under Application.Run.
+        /// </summary>
+        static FormTest()
+        {
+            var ready = new System.Threading.ManualResetEventSlim();
+            var pump = new System.Threading.Thread(() =>
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            pump.SetApartmentState(System.Threading.ApartmentState.STA);
+            pump.Start();
+            ready.Wait();
+        }
+
         protected FormTest()
         {
             Directory.CreateDirectory(WorkFolder);

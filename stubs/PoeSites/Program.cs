@@ -4,7 +4,10 @@
 //   run time: POST /stub/trade/{league}/{queryId} with the listing's JSON.
 // - the web API, the trade data and the price site: seasons, leagues, rule sets, ladders,
 //   public stash pages, trade leagues and stats and item prices, all read from data/webapi.json
-//   and filtered the way each call asks.
+//   and filtered the way each call asks;
+// - the currency exchange data per realm, league and hour id, as given to it at run time:
+//   POST /stub/exchange/{realm}/{league}/{hourId} with the hour's JSON (an hour not given is a
+//   404); POST .../drop-once makes the next request of that hour fail at the transport level.
 // Nothing is answered from a fixed list: every answer comes from what it holds or was given.
 using System.Collections.Concurrent;
 using System.Net.WebSockets;
@@ -123,6 +126,35 @@ app.MapPost("/public-stash-tabs", (string id) => Json(web["stashPages"][id ?? ""
 app.MapGet("/api/trade/data/leagues", () => Json(new JsonObject { ["result"] = web["tradeLeagues"].DeepClone() }));
 app.MapGet("/api/trade/data/stats", () => Json(new JsonObject { ["result"] = web["tradeStats"].DeepClone() }));
 app.MapGet("/api", (string l) => Json(web["prices"][l ?? ""]?.DeepClone() ?? new JsonObject { ["error"] = 1, ["error_msg"] = "unknown item" }));
+
+// The currency exchange data, per realm, league and hour id.
+var exchange = new ConcurrentDictionary<string, string>();
+var dropOnce = new ConcurrentDictionary<string, bool>();
+var hits = new ConcurrentDictionary<string, int>();
+app.MapGet("/currency-exchange/{realm}/{league}/{hourId}", (HttpContext context, string realm, string league, long hourId) =>
+{
+    var key = realm + "/" + league + "/" + hourId;
+    hits.AddOrUpdate(key, 1, (_, count) => count + 1);
+    if (dropOnce.TryRemove(key, out _))
+    {
+        context.Abort();
+        return Results.Empty;
+    }
+    return exchange.TryGetValue(key, out var json) ? Results.Text(json, "application/json") : Results.NotFound();
+});
+app.MapPost("/stub/exchange/{realm}/{league}/{hourId}", async (HttpRequest request, string realm, string league, long hourId) =>
+{
+    exchange[realm + "/" + league + "/" + hourId] = await new StreamReader(request.Body).ReadToEndAsync();
+    return Results.Ok();
+});
+app.MapPost("/stub/exchange/{realm}/{league}/{hourId}/drop-once", (string realm, string league, long hourId) =>
+{
+    dropOnce[realm + "/" + league + "/" + hourId] = true;
+    return Results.Ok();
+});
+// How many times an hour was asked for.
+app.MapGet("/stub/exchange/{realm}/{league}/{hourId}/hits", (string realm, string league, long hourId) =>
+    Results.Text((hits.TryGetValue(realm + "/" + league + "/" + hourId, out var count) ? count : 0).ToString()));
 
 // Replies of a given status, with the body given (or none), and a reply that comes late: for
 // the client's handling of error replies and timeouts.

@@ -19,6 +19,8 @@ namespace JalbeLio
         private Button editSearchButton;
         private Label filterLabel;
         private Button loginButton;
+        private TextBox currencyBox;
+        private Button currencyHistoryButton;
         private Button startMonitorButton;
         private Button stopMonitorButton;
         private TextBox logBox;
@@ -34,6 +36,8 @@ namespace JalbeLio
             this.editSearchButton = new Button();
             this.filterLabel = new Label();
             this.loginButton = new Button();
+            this.currencyBox = new TextBox();
+            this.currencyHistoryButton = new Button();
             this.startMonitorButton = new Button();
             this.stopMonitorButton = new Button();
             this.logBox = new TextBox();
@@ -118,6 +122,22 @@ namespace JalbeLio
             this.loginButton.Text = "Log in";
             this.loginButton.Click += new System.EventHandler(this.loginButton_Click);
             //
+            // currencyBox
+            //
+            this.currencyBox.Location = new Point(12, 310);
+            this.currencyBox.Name = "currencyBox";
+            this.currencyBox.Size = new Size(120, 20);
+            this.currencyBox.Text = "divine";
+            //
+            // currencyHistoryButton
+            //
+            this.currencyHistoryButton.BackColor = PrimaryButtonColor;
+            this.currencyHistoryButton.Location = new Point(140, 308);
+            this.currencyHistoryButton.Name = "currencyHistoryButton";
+            this.currencyHistoryButton.Size = new Size(130, 25);
+            this.currencyHistoryButton.Text = "Currency history";
+            this.currencyHistoryButton.Click += new System.EventHandler(this.currencyHistoryButton_Click);
+            //
             // startMonitorButton
             //
             this.startMonitorButton.Location = new Point(324, 68);
@@ -156,6 +176,8 @@ namespace JalbeLio
             this.Controls.Add(this.searchGroup);
             this.Controls.Add(this.filterLabel);
             this.Controls.Add(this.loginButton);
+            this.Controls.Add(this.currencyBox);
+            this.Controls.Add(this.currencyHistoryButton);
             this.Controls.Add(this.startMonitorButton);
             this.Controls.Add(this.stopMonitorButton);
             this.Controls.Add(this.logBox);

@@ -412,6 +412,7 @@ namespace PoeEconomy
             panel12.Location = new Point(956, 258);
             panel12.Margin = new Padding(0);
             panel12.Name = "panel12";
+            panel12.Paint += OnSparkLinePaint;
             panel12.Size = new Size(70, 384);
             panel12.TabIndex = 0;
             // 
@@ -729,6 +730,7 @@ namespace PoeEconomy
             if (InvokeRequired) { BeginInvoke(new Action(UpdateHistoryList)); return; }
 
             dgvHistory!.Rows.Clear();
+            panel12!.Invalidate();
 
             // Rows are shown only for entries with a timestamp and a positive chaos value, the
             // same rule BuildVolumeMap uses. An empty or failed fetch leaves the grid empty.
@@ -844,14 +846,12 @@ namespace PoeEconomy
 
         private void onAppTheme_Changed(bool applyTheme)
         {
-            var theme = ThemeManager.Current;
+            tableLayoutPanel!.BackColor = JalbeLio.UiTheme.AppBackground;
+            BackColor = JalbeLio.UiTheme.AppBackground;
+            ForeColor = JalbeLio.UiTheme.AppInputTextAndBorderColor;
 
-            tableLayoutPanel!.BackColor = theme.FormBackground;
-            BackColor = theme.FormBackground;
-            ForeColor = theme.BaseText;
-
-            pnlHeader!.BackColor = theme.FormBackground;
-            pnlHeader.ForeColor = theme.AccentPrimary;
+            pnlHeader!.BackColor = JalbeLio.UiTheme.AppBackground;
+            pnlHeader.ForeColor = JalbeLio.UiTheme.ButtonPressed;
         }
 
         private int GetAdjustedCellTopPadding()

@@ -213,7 +213,7 @@ namespace PoeEconomy
         {
             get
             {
-                return PoeGames.GetBaseCurrencyShortName(this.game);
+                return PoeGameCatalog.GetBaseCurrencyShortName(this.game);
             }
         }
 

@@ -5,7 +5,10 @@ namespace PoeEconomy
 {
     internal static class PriceValueHelper
     {
-        public static decimal? NormalizeValue(decimal? value) => null;
+        /// <summary>
+        /// A positive value to six decimals; anything else is no price.
+        /// </summary>
+        public static decimal? NormalizeValue(decimal? value) => value > 0 ? decimal.Round(value.Value, 6) : (decimal?)null;
     }
 
     /// <summary>
@@ -36,7 +39,15 @@ namespace PoeEconomy
 
         public int AggregatedHours { get; set; }
 
-        public bool IsFull24Hours => true;
+        public bool IsFull24Hours => AggregatedHours >= PoeEconomyClient.RollingExchangeHours;
+
+        public string RequestedMarketId { get => ItemId; set => ItemId = value; }
+
+        public long Volume { get => VolumeInWindow; set => VolumeInWindow = value; }
+
+        public double[] Sparkline { get; set; }
+
+        public DateTime FetchedAtUtc { get; set; }
 
         public string PriceRoute { get; set; }
 
@@ -53,9 +64,50 @@ namespace PoeEconomy
 
         public long HourId { get; set; }
 
-        public DateTime HourUtc { get; }
+        public DateTime HourUtc => Time;
 
-        public DateTime HourLocalTime { get; }
+        public DateTime HourLocalTime => Time.ToLocalTime();
+
+        public DateTime Time { get; set; }
+
+        /// <summary>
+        /// The hour as Unix milliseconds; null when no time is set.
+        /// </summary>
+        public long? HourTimestampMs => Time == default(DateTime) ? (long?)null : (long)(Time - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+
+        public decimal? BaseValue { get; set; }
+
+        public decimal? ValueChaos => PriceValueHelper.NormalizeValue(Value);
+
+        public long Volume { get => VolumeInHour; set => VolumeInHour = value; }
+
+        public decimal? RouteRate { get; set; }
+
+        public decimal? DirectRate { get => MarketRate; set => MarketRate = value; }
+
+        public string ReferenceCurrencyId { get => ExchangeCurrencyId; set => ExchangeCurrencyId = value; }
+
+        public string Route { get => PriceRoute; set => PriceRoute = value; }
+
+        public string RequestedMarketId { get => RequestedItemId; set => RequestedItemId = value; }
+
+        /// <summary>
+        /// The hour's market rates of this currency against the base (its data points), their
+        /// lowest and highest, and the amounts traded of each side.
+        /// </summary>
+        public List<decimal> SparkLineMetadata { get; set; }
+
+        public decimal? MinValue { get; set; }
+
+        public decimal? MaxValue { get; set; }
+
+        public decimal? VolumePrimaryValue { get; set; }
+
+        public decimal? VolumeSecondaryValue { get; set; }
+
+        public decimal? MinVolumeValue { get; set; }
+
+        public decimal? MaxVolumeValue { get; set; }
 
         public string ItemId { get; set; }
 
@@ -81,7 +133,7 @@ namespace PoeEconomy
 
         public bool IsReversed { get; set; }
 
-        public bool HasPrice => true;
+        public bool HasPrice => Value > 0;
     }
 
     public sealed class ExchangeResponse
@@ -98,6 +150,17 @@ namespace PoeEconomy
         /// Null when the response omits this key, so check before iterating.
         /// </summary>
         public List<ExchangeMarket> markets { get; set; }
+
+        public string id { get; set; }
+
+        public List<ExchangeMarket> items { get; set; }
+
+        public List<ExchangeMarket> items_rel { get; set; }
+
+        /// <summary>
+        /// The newer shape of the reply carries its markets here instead of in items.
+        /// </summary>
+        public List<ExchangeMarket> result { get; set; }
     }
 
     public sealed class ExchangeMarket
@@ -123,5 +186,13 @@ namespace PoeEconomy
         public Dictionary<string, long> lowest_ratio { get; set; }
 
         public Dictionary<string, long> highest_ratio { get; set; }
+
+        public string primaryId { get; set; }
+
+        public string primary_id { get; set; }
+
+        public string secondaryId { get; set; }
+
+        public string secondary_id { get; set; }
     }
 }
