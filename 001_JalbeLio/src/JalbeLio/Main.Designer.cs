@@ -21,6 +21,7 @@ namespace JalbeLio
         private Button loginButton;
         private TextBox currencyBox;
         private Button currencyHistoryButton;
+        private Button voyageButton;
         private Button startMonitorButton;
         private Button stopMonitorButton;
         private TextBox logBox;
@@ -38,6 +39,7 @@ namespace JalbeLio
             this.loginButton = new Button();
             this.currencyBox = new TextBox();
             this.currencyHistoryButton = new Button();
+            this.voyageButton = new Button();
             this.startMonitorButton = new Button();
             this.stopMonitorButton = new Button();
             this.logBox = new TextBox();
@@ -138,6 +140,15 @@ namespace JalbeLio
             this.currencyHistoryButton.Text = "Currency history";
             this.currencyHistoryButton.Click += new System.EventHandler(this.currencyHistoryButton_Click);
             //
+            // voyageButton
+            //
+            this.voyageButton.BackColor = PrimaryButtonColor;
+            this.voyageButton.Location = new Point(12, 340);
+            this.voyageButton.Name = "voyageButton";
+            this.voyageButton.Size = new Size(130, 25);
+            this.voyageButton.Text = "Voyage Builder";
+            this.voyageButton.Click += new System.EventHandler(this.voyageButton_Click);
+            //
             // startMonitorButton
             //
             this.startMonitorButton.Location = new Point(324, 68);
@@ -178,6 +189,7 @@ namespace JalbeLio
             this.Controls.Add(this.loginButton);
             this.Controls.Add(this.currencyBox);
             this.Controls.Add(this.currencyHistoryButton);
+            this.Controls.Add(this.voyageButton);
             this.Controls.Add(this.startMonitorButton);
             this.Controls.Add(this.stopMonitorButton);
             this.Controls.Add(this.logBox);
