@@ -449,8 +449,7 @@ namespace Voyage
         }
 
         /// <summary>
-        /// Both out values must be assigned on every path before returning; this body always yields
-        /// an origin of (0, 0).
+        /// Both out values must be assigned on every path before returning.
         /// </summary>
         private void GetPreviewOrigin(out float originX, out float originY)
         {
