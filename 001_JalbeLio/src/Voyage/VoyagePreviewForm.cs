@@ -614,7 +614,7 @@ namespace Voyage
 
             public override string ToString()
             {
-                return Chart.ToString();
+                return base.ToString();
             }
         }
 
