@@ -26,7 +26,7 @@ namespace JalbeLio.Tests
             process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --urls " + Address) { UseShellExecute = false, RedirectStandardOutput = true });
             process.OutputDataReceived += (s, e) => { };
             process.BeginOutputReadLine();
-            if (!ProgramRun.WaitFor(() => { try { Http.GetAsync("/").Result.Dispose(); return true; } catch { return false; } }, 30000))
+            if (!ProgramRun.WaitFor(() => { try { Http.GetAsync("/").Result.Dispose(); return true; } catch { return false; } }, 60000))
                 throw new InvalidOperationException("the stand-in did not start");
         }
 

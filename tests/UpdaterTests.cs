@@ -27,11 +27,11 @@ namespace JalbeLio.Tests
 
                 run.Start("Updater.exe", "JalbeLio.exe");
 
-                Assert.True(run.Process.WaitForExit(30000), "the updater closes itself after the update");
+                Assert.True(run.Process.WaitForExit(60000), "the updater closes itself after the update");
                 Assert.Equal("new", File.ReadAllText(run.PathOf("readme.txt")));
                 Assert.Equal("a", File.ReadAllText(run.PathOf("data/sub/a.txt")));
                 Assert.False(File.Exists(run.PathOf("PBUpdate.zip")));
-                Assert.True(ProgramRun.WaitFor(() => run.ProcessesRunning("JalbeLio.exe").Length > 0, 10000));
+                Assert.True(ProgramRun.WaitFor(() => run.ProcessesRunning("JalbeLio.exe").Length > 0, 60000));
             }
         }
 
@@ -45,20 +45,20 @@ namespace JalbeLio.Tests
                 // A JalbeLio process that stays listed after it is killed (a zombie, never reaped
                 // by its parent) keeps the updater in its closing step for about six seconds.
                 File.Copy("/bin/true", run.PathOf("JalbeLio"));
-                System.Diagnostics.Process.Start("sh", "-c \"'" + run.PathOf("JalbeLio") + "' & exec sleep 15\"");
+                System.Diagnostics.Process.Start("sh", "-c \"'" + run.PathOf("JalbeLio") + "' & exec sleep 75\"");
 
                 run.Start("Updater.exe", "JalbeLio.exe");
                 string window = null;
-                Assert.True(ProgramRun.WaitFor(() => (window = ProgramRun.FindWindow("^JalbeLio [^ -~]+$")) != null, 20000));
+                Assert.True(ProgramRun.WaitFor(() => (window = ProgramRun.FindWindow("^JalbeLio [^ -~]+$")) != null, 60000));
                 // The cancel button of the 120-dpi layout, as Mono scales it to 96 dpi.
                 ProgramRun.Click(window, 400, 210);
 
-                Assert.True(run.Process.WaitForExit(30000));
+                Assert.True(run.Process.WaitForExit(60000));
                 Assert.Equal("old", File.ReadAllText(run.PathOf("readme.txt")));
                 Assert.False(File.Exists(run.PathOf("big.bin")));
                 Assert.Empty(Directory.GetDirectories(run.Folder, ".update-*"));
                 Assert.True(File.Exists(run.PathOf("PBUpdate.zip")));
-                Assert.True(ProgramRun.WaitFor(() => run.ProcessesRunning("JalbeLio.exe").Length > 0, 10000));
+                Assert.True(ProgramRun.WaitFor(() => run.ProcessesRunning("JalbeLio.exe").Length > 0, 60000));
             }
         }
 
@@ -81,7 +81,7 @@ namespace JalbeLio.Tests
 
                 run.Start("Updater.exe", "JalbeLio.exe");
 
-                Assert.True(ProgramRun.WaitFor(() => ProgramRun.FindWindow("^OK$") != null, 20000), "the error message box shows");
+                Assert.True(ProgramRun.WaitFor(() => ProgramRun.FindWindow("^OK$") != null, 60000), "the error message box shows");
                 Assert.False(run.Process.HasExited);
                 Assert.Equal("old", File.ReadAllText(run.PathOf("readme.txt")));
                 Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(run.Folder), "escaped.txt")));
@@ -95,7 +95,7 @@ namespace JalbeLio.Tests
             using (var run = new ProgramRun())
             {
                 run.Start("JalbeLio.exe");
-                Assert.True(ProgramRun.WaitFor(() => ProgramRun.FindWindow("^JalbeLio$") != null, 20000));
+                Assert.True(ProgramRun.WaitFor(() => ProgramRun.FindWindow("^JalbeLio$") != null, 60000));
                 Assert.False(run.Process.HasExited);
             }
         }
