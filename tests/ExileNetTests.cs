@@ -85,6 +85,7 @@ namespace JalbeLio.Tests
             Assert.Equal(new[] { "Standard", "Hardcore", "Keepers" }, (await api.GetLeaguesAsync()).Select(l => l.Id));
             var season = await api.GetLeaguesAsync("Keepers");
             Assert.Equal(new[] { "Keepers", "Race Event", "HCSSF Keepers", "SSF Keepers" }, season.Select(l => l.Id));
+            Assert.Equal("2026-10-31T20:00:00Z", season[0].StartAt);
             Assert.True(season[1].Event);
             Assert.Equal(new[] { "NoParties" }, season[1].RuleSetIds);
             Assert.Equal(6, (await api.GetLeaguesAsyncx()).Count);

@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading.Tasks;
 using ExileNET.Enums;
 using ExileNET.Extensions;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 namespace ExileNET.Networking
 {
@@ -275,12 +276,20 @@ namespace ExileNET.Networking
 
         public async Task<JObject> GetJsonObjectAsync()
         {
-            return JObject.Parse(await GetResponseAsync());
+            return JObject.Load(ReaderOf(await GetResponseAsync()));
         }
 
         public async Task<JArray> GetJsonArrayAsync()
         {
-            return JArray.Parse(await GetResponseAsync());
+            return JArray.Load(ReaderOf(await GetResponseAsync()));
+        }
+
+        /// <summary>
+        ///     Reads date strings as the API sent them, not as dates.
+        /// </summary>
+        static JsonTextReader ReaderOf(string json)
+        {
+            return new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None };
         }
 
         /// <summary>
