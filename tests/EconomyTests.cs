@@ -152,11 +152,29 @@ namespace JalbeLio.Tests
             Assert.Equal(new[] { "Hardcore", "Keepers", "Race Event", "Standard", "SSF Keepers", "HCSSF Keepers" }, leagues.Items.Cast<string>());
             Assert.Equal("Hardcore", leagues.SelectedItem);
             Assert.Equal(new[] { "2", "188", "192", "100", "100" }, Enumerable.Range(1, 5).Select(i => grid.Rows[23].Cells[i].Value?.ToString()));
+            Assert.Equal(Epoch.AddHours(Latest).ToLocalTime().ToString("MM/dd/yyyy HH:mm"), grid.Rows[23].Cells[0].Value);
+            foreach (var name in new[] { "panel12", "panel13", "btnRefreshData", "btnClose" })
+            {
+                var control = Get<Control>(form, name);
+                Assert.True(form.ClientRectangle.Contains(form.RectangleToClient(control.RectangleToScreen(control.ClientRectangle))), name + " lies inside the window");
+            }
 
             leagues.SelectedItem = "Standard";
             Assert.True(Pump(() => File.Exists(Path.Combine(WorkFolder, "Settings", "economy-Poe1-Standard.json")) && grid.Rows.Count == 24, 20000));
+            // The price rises hour by hour: the sparkline ends higher than it starts.
+            var sparkline = Get<Panel>(form, "panel12");
+            var drawn = new System.Drawing.Bitmap(sparkline.Width, sparkline.Height);
+            sparkline.DrawToBitmap(drawn, new System.Drawing.Rectangle(0, 0, drawn.Width, drawn.Height));
+            Func<int, int> lineAt = x => Enumerable.Range(0, drawn.Height).First(y => drawn.GetPixel(x, y).R > 200 && drawn.GetPixel(x, y).G < 100);
+            Assert.True(lineAt(drawn.Width - 2) < lineAt(1), "rising line");
             Click(form, "btnClose_Click");
             Assert.True(form.IsDisposed);
+
+            // A currency with no price in the league leaves an empty window that still paints.
+            var unknown = main.OpenCurrencyHistory("nosuch");
+            Assert.True(Pump(() => Get<List<HourlyMarketPrice>>(unknown, "_lastHistory").Count > 1, 20000));
+            Get<Panel>(unknown, "panel12").DrawToBitmap(drawn, new System.Drawing.Rectangle(0, 0, drawn.Width, drawn.Height));
+            Assert.Equal(0, Get<DataGridView>(unknown, "dgvHistory").Rows.Count);
         }
     }
 }

@@ -146,7 +146,7 @@ namespace PoeEconomy
             ((ISupportInitialize)dgvHistory).BeginInit();
             panel19.SuspendLayout();
             tableLayoutPanel.BackColor = Color.FromArgb(10, 10, 15);
-            tableLayoutPanel.ColumnCount = 1;
+            tableLayoutPanel.ColumnCount = 22;
             tableLayoutPanel.ColumnStyles.Add(new ColumnStyle());
             tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             tableLayoutPanel.ColumnStyles.Add(new ColumnStyle());
@@ -189,6 +189,7 @@ namespace PoeEconomy
             tableLayoutPanel.Size = new Size(1046, 662);
             tableLayoutPanel.TabIndex = 0;
             panel10.BackColor = Color.Transparent;
+            tableLayoutPanel.SetColumnSpan(panel10, 22);
             panel10.Controls.Add(pnlHeader);
             panel10.Dock = DockStyle.Top;
             panel10.Location = new Point(0, 20);
@@ -228,6 +229,7 @@ namespace PoeEconomy
             // 
             // lblCurrency
             // 
+            lblCurrency.AutoSize = true;
             lblCurrency.BackColor = Color.Transparent;
             lblCurrency.Font = new Font("EnterCommand", 11F, FontStyle.Bold, GraphicsUnit.Point, 0);
             lblCurrency.ForeColor = Color.FromArgb(200, 200, 210);
@@ -757,7 +759,7 @@ namespace PoeEconomy
         /// <summary>
         /// The timestamp is Unix milliseconds in UTC, shown in local time.
         /// </summary>
-        private string? FormatTimestamp(HourlyMarketPrice a) => !a.HourTimestampMs.HasValue ? "Unknown" : new DateTimeOffset(a.HourTimestampMs.Value, TimeSpan.Zero).ToLocalTime().ToString("MM/dd/yyyy HH:mm");
+        private string? FormatTimestamp(HourlyMarketPrice a) => !a.HourTimestampMs.HasValue ? "Unknown" : DateTimeOffset.FromUnixTimeMilliseconds(a.HourTimestampMs.Value).ToLocalTime().ToString("MM/dd/yyyy HH:mm");
 
         private static string ConvertToAsciiQuotes(string input)
         {
@@ -800,6 +802,8 @@ namespace PoeEconomy
             long maxTimestamp = data[data.Count - 1].HourTimestampMs!.Value;
             float timeRange = (float)(maxTimestamp - minTimeStamp);
             if (timeRange == 0) return;
+            // Hours without a price draw nothing.
+            if (!data.Any(item => item.ValueChaos.HasValue)) return;
 
             decimal minValue = data.Where(item => item.ValueChaos.HasValue).Min(item => item.ValueChaos!.Value);
             decimal maxValue = data.Where(item => item.ValueChaos.HasValue).Max(item => item.ValueChaos!.Value);
@@ -807,7 +811,7 @@ namespace PoeEconomy
             var w = e.ClipRectangle.Width;
             var h = e.ClipRectangle.Height;
             float xScale = w / timeRange;
-            // A flat series (range 0) puts every point at y = 0.
+            // A higher price is drawn higher; a flat series (range 0) lies on the bottom edge.
             float yScale = ((range <= 0) ? h : (float)(h / range));
 
             using var pen = new Pen(Color.FromArgb(255, 220, 38, 38), 2f);
@@ -829,8 +833,8 @@ namespace PoeEconomy
                 decimal value2 = item.ValueChaos!.Value;
                 // For example, points 3,600,000 ms apart on a 360 px clip give xScale 0.0001, so
                 // the second point lands at x = 360.
-                PointF pos = new PointF((float)(timestamp - minTimeStamp) * xScale, (float)(value - minValue) * yScale);
-                PointF pos2 = new PointF((float)(item.HourTimestampMs!.Value - minTimeStamp) * xScale, (float)(value2 - minValue) * yScale);
+                PointF pos = new PointF((float)(timestamp - minTimeStamp) * xScale, h - (float)(value - minValue) * yScale);
+                PointF pos2 = new PointF((float)(item.HourTimestampMs!.Value - minTimeStamp) * xScale, h - (float)(value2 - minValue) * yScale);
                 e.Graphics.DrawLine(pen, pos, pos2);
                 value = value2;
                 timestamp = item.HourTimestampMs!.Value;
