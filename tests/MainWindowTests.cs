@@ -105,14 +105,35 @@ namespace JalbeLio.Tests
             Assert.Contains(Application.OpenForms.Cast<Form>(), f => f is ShowMsg msg && msg.LabelInfo.Text.StartsWith("Settings could not be saved"));
         }
 
+        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+        }
+
         [Fact]
-        public void Theme_AppliesToMainAndItsDialogs()
+        public void Theme_AppliesToMainAndItsDialogs_EveryLabelAndButtonReadable()
         {
             var main = new Main();
             Assert.Equal(Color.FromArgb(30, 30, 30).ToArgb(), main.BackColor.ToArgb());
             var group = Get<MyGroupBox>(main, "searchGroup");
             Assert.Equal(UiTheme.AppBackground, group.AppBackground);
             Assert.Equal(UiTheme.AppInputTextAndBorderColor, group.InputTextAndBorderColor);
+
+            Click(main, "releaseNoteButton_Click");
+            var dialogs = new Form[] { new LineNotify(main), new ChangeGemSettings(main), new SearchEditor(), main.OpenCurrencyHistory("divine") };
+            foreach (var dialog in dialogs)
+                UiTheme.Apply(dialog);
+            foreach (var form in dialogs.Concat(new Form[] { main, ReleaseNote.Instance }))
+                foreach (var control in AllControls(form))
+                {
+                    var back = control.BackColor;
+                    for (var parent = control.Parent; back.A == 0 && parent != null; parent = parent.Parent)
+                        back = parent.BackColor;
+                    if (control is Label)
+                        Assert.False(control.ForeColor.GetBrightness() > 0.5f && back.GetBrightness() > 0.5f, form.Name + "." + control.Name + ": light text on a light back");
+                    if (control is Button)
+                        Assert.NotEqual(form.BackColor.ToArgb(), control.ForeColor.ToArgb());
+                }
         }
 
         [Fact]

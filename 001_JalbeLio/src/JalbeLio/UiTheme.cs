@@ -381,14 +381,7 @@ namespace JalbeLio
             {
                 b.BackColor = Color.Transparent;
                 b.FlatAppearance.BorderColor = Color.FromArgb(44, 110, 73);
-
-                if (b.ForeColor == System.Drawing.SystemColors.ControlText)
-                {
-                    b.ForeColor = AppBackground;
-                } else
-                {
-                    b.ForeColor = Color.FromArgb(0xDD, 0xD6, 0xC5);
-                }
+                b.ForeColor = Color.FromArgb(0xDD, 0xD6, 0xC5);
             }
         }
 
@@ -609,9 +602,10 @@ namespace JalbeLio
                 ))
                 return;
 
-            // Only the fore color changes, so the back color stays at the default set in
-            // ApplyRecursive.
+            // The light text gets the dark back color too, also inside a group box that keeps
+            // the default light one.
             lbl.ForeColor = Color.FromArgb(0xDD, 0xD6, 0xC5);
+            lbl.BackColor = Color.FromArgb(30, 30, 30);
         }
     }
 }
