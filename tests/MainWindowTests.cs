@@ -28,13 +28,77 @@ namespace JalbeLio.Tests
             Assert.True(restarted.Settings.GetCrucibleTierUnknown());
             Assert.False(restarted.Settings.GetCrucibleTierNova());
             Assert.Equal("token-1", restarted.Settings.GetLineToken());
-
             using (var dialog = new LineNotify(restarted))
-            {
                 Assert.False(Get<CheckBox>(dialog, "checkBoxMap").Checked);
+        }
+
+        /// <summary>
+        /// Acts on the window of the given type once the main window has opened it; a modal
+        /// dialog runs its own message loop until it closes.
+        /// </summary>
+        private static void WhenOpen<T>(Action<T> act) where T : Form
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null) return;
+                timer.Stop();
+                act(form);
+            };
+            timer.Start();
+        }
+
+        private static Main ShownMain()
+        {
+            var main = new Main();
+            main.Show();
+            return main;
+        }
+
+        [Fact]
+        public void LineNotify_FromMain_ShowsTheSavedToken_AndSaveKeepsIt()
+        {
+            var main = ShownMain();
+            main.Settings.SetLineToken("tok-ABC123xyz");
+            string shown = null;
+            WhenOpen<LineNotify>(dialog => { shown = Get<TextBox>(dialog, "textBox1").Text; Click(dialog, "labelSave_Click"); });
+            Click(main, "lineNotifyButton_Click");
+            Assert.Equal("tok-ABC123xyz", shown);
+            Assert.Equal("tok-ABC123xyz", new Main().Settings.GetLineToken());
+        }
+
+        [Fact]
+        public void LineNotify_FromMain_FilterFollowsEveryTierOnceClosed()
+        {
+            var main = ShownMain();
+            WhenOpen<LineNotify>(dialog =>
+            {
+                Get<CheckBox>(dialog, "checkBoxMap").Checked = false;
+                Get<CheckBox>(dialog, "checkBoxStar").Checked = false;
                 Click(dialog, "labelSave_Click");
-            }
-            Assert.Equal("", new Main().Settings.GetLineToken());
+            });
+            Click(main, "lineNotifyButton_Click");
+            Assert.Equal(new[] { "Unknown", "Orib", "Nova", "Sovereign", "Ascended" }, main.CrucibleFilter.Select(f => f.Name));
+            Assert.Equal("Crucible tiers notified: Unknown, Orib, Nova, Sovereign, Ascended", Get<Label>(main, "filterLabel").Text);
+        }
+
+        [Fact]
+        public void EditSearch_FromMain_IsSaved_AfterTheUnknownTierChanged()
+        {
+            new Main().Settings.SetTradeSearches(new System.Collections.Generic.List<TradeSearchConfig> { new TradeSearchConfig { Name = "s", LocalUrl = "https://www.pathofexile.com/trade/search/Standard/AbC123", PublicUrl = "https://p/1" } });
+            var main = ShownMain();
+            WhenOpen<LineNotify>(dialog => { Get<CheckBox>(dialog, "checkBoxUnknown").Checked = false; dialog.Close(); });
+            Click(main, "lineNotifyButton_Click");
+
+            Get<ListBox>(main, "searchList").SelectedIndex = 0;
+            WhenOpen<SearchEditor>(editor =>
+            {
+                Get<TextBox>(editor, "_LocalUrl").Text = "https://www.pathofexile.com/trade/search/Hardcore/NeW456";
+                Click(editor, "OkButton_Click");
+            });
+            Click(main, "editSearchButton_Click");
+            Assert.Equal("NeW456", new Main().Settings.GetTradeSearches().Single().QueryId);
         }
 
         [Fact]

@@ -49,6 +49,7 @@ namespace JalbeLio
             this.checkBoxStar.Checked = !main.Settings.GetCrucibleTierStar();
             this.checkBoxSovereign.Checked = !main.Settings.GetCrucibleTierSovereign();
             this.checkBoxAscended.Checked = !main.Settings.GetCrucibleTierAscended();
+            this.textBox1.Text = main.Settings.GetLineToken();
         }
 
         /// <summary>
@@ -62,8 +63,8 @@ namespace JalbeLio
         }
 
         /// <summary>
-        /// Only the token is saved here, stored exactly as typed, even when empty. Closing another
-        /// way keeps tier changes but drops the token.
+        /// Only the token is saved here, as the box shows it (the saved token when the dialog
+        /// opens). Closing another way keeps tier changes but drops an edit of the token.
         /// </summary>
         private void labelSave_Click(object sender, EventArgs e)
         {
