@@ -45,7 +45,7 @@ namespace JalbeLio.Tests
                 // A JalbeLio process that stays listed after it is killed (a zombie, never reaped
                 // by its parent) keeps the updater in its closing step for about six seconds.
                 File.Copy("/bin/true", run.PathOf("JalbeLio"));
-                System.Diagnostics.Process.Start("sh", "-c \"'" + run.PathOf("JalbeLio") + "' & exec sleep 75\"");
+                System.Diagnostics.Process.Start("sh", "-c \"'" + run.PathOf("JalbeLio") + "' & exec sleep 15\"");
 
                 run.Start("Updater.exe", "JalbeLio.exe");
                 string window = null;
