@@ -28,8 +28,11 @@ namespace JalbeLio.Tests
             Assert.True(restarted.Settings.GetCrucibleTierUnknown());
             Assert.False(restarted.Settings.GetCrucibleTierNova());
             Assert.Equal("token-1", restarted.Settings.GetLineToken());
+
             using (var dialog = new LineNotify(restarted))
+            {
                 Assert.False(Get<CheckBox>(dialog, "checkBoxMap").Checked);
+            }
         }
 
         /// <summary>
@@ -184,10 +187,11 @@ namespace JalbeLio.Tests
             Assert.Equal(UiTheme.AppInputTextAndBorderColor, group.InputTextAndBorderColor);
 
             Click(main, "releaseNoteButton_Click");
-            var dialogs = new Form[] { new LineNotify(main), new ChangeGemSettings(main), new SearchEditor(), main.OpenCurrencyHistory("divine") };
+            // The dialogs are themed as Main.OpenDialog does before it shows them.
+            var dialogs = new Form[] { new LineNotify(main), new ChangeGemSettings(main), new SearchEditor() };
             foreach (var dialog in dialogs)
                 UiTheme.Apply(dialog);
-            foreach (var form in dialogs.Concat(new Form[] { main, ReleaseNote.Instance }))
+            foreach (var form in dialogs.Concat(new Form[] { main, ReleaseNote.Instance, main.OpenCurrencyHistory("divine") }))
                 foreach (var control in AllControls(form))
                 {
                     var back = control.BackColor;
