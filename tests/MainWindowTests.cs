@@ -269,6 +269,23 @@ namespace JalbeLio.Tests
             Pump(() => false, 400);
             button.PerformClick();
             Assert.Equal(4, clicks);
+
+            // Two timers pausing other events, and one timer pausing twice: every handler comes back.
+            var other = new Button();
+            var third = new Button();
+            int changes = 0, thirdClicks = 0;
+            other.TextChanged += (s, e) => changes++;
+            third.Click += (s, e) => thirdClicks++;
+            new EventTimers().PauseEvent(button, "Click", 100);
+            new EventTimers().PauseEvent(other, "TextChanged", 100);
+            var twice = new EventTimers();
+            twice.PauseEvent(third, "Click", 100);
+            twice.PauseEvent(third, "Click", 100);
+            Pump(() => false, 400);
+            button.PerformClick();
+            other.Text = "changed";
+            third.PerformClick();
+            Assert.Equal((5, 1, 1), (clicks, changes, thirdClicks));
         }
 
         [Fact]

@@ -5,7 +5,7 @@ namespace JalbeLio
 {
     /// <summary>
     /// Each Pause call replaces timer and suppressedControl, so one instance tracks only its latest
-    /// pause.
+    /// pause; a pause that has not ticked yet is ended first, so its handlers come back.
     /// </summary>
     public class EventTimers
     {
@@ -14,14 +14,14 @@ namespace JalbeLio
         private cEventSuppressor suppressedControl { get; set; }
 
         /// <summary>
-        /// Static, so it is shared by every instance. A tick restores the name passed to the most
-        /// recent PauseEvent on any instance.
+        /// A tick restores the name passed to this instance's latest PauseEvent.
         /// </summary>
-        private static string eventName { get; set; }
+        private string eventName { get; set; }
 
         public void PauseEvent(Control control, string eventName, int forTime)
         {
-            EventTimers.eventName = eventName;
+            this.EndPendingPause();
+            this.eventName = eventName;
             this.suppressedControl = new cEventSuppressor(control);
             this.timer = new System.Windows.Forms.Timer();
             this.timer.Enabled = false;
@@ -33,13 +33,14 @@ namespace JalbeLio
 
         private void OnPauseEventTick(object sender, EventArgs e)
         {
-            this.suppressedControl.RestoreEvents(EventTimers.eventName);
+            this.suppressedControl.RestoreEvents(this.eventName);
             // Stopping here keeps the restore from repeating on later ticks.
             this.timer.Enabled = false;
         }
 
         public void PauseAll(Control control, int forTime)
         {
+            this.EndPendingPause();
             this.suppressedControl = new cEventSuppressor(control);
             this.timer = new System.Windows.Forms.Timer();
             this.timer.Enabled = false;
@@ -53,6 +54,18 @@ namespace JalbeLio
         {
             this.suppressedControl.RestoreAll();
             this.timer.Enabled = false;
+        }
+
+        /// <summary>
+        /// The suppressor holds only what its pause detached, so RestoreAll ends either kind.
+        /// </summary>
+        private void EndPendingPause()
+        {
+            if (this.timer != null && this.timer.Enabled)
+            {
+                this.timer.Enabled = false;
+                this.suppressedControl.RestoreAll();
+            }
         }
     }
 }
