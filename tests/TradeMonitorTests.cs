@@ -104,6 +104,7 @@ namespace JalbeLio.Tests
             processor.OnPriceQueryRequired += listing =>
             {
                 if (listing.Id == "boom") throw new InvalidOperationException("price failed");
+                if (listing.Id == "timeout") throw new TaskCanceledException("price timed out");
                 listing.Ignored = listing.Id == "skip";
                 return Task.CompletedTask;
             };
@@ -115,13 +116,19 @@ namespace JalbeLio.Tests
             Assert.True(processor.EnqueueListing(new PoeTradeListing { Id = "one" }));
             Assert.False(processor.EnqueueListing(new PoeTradeListing { Id = "one" }));
             processor.EnqueueListing(new PoeTradeListing { Id = "boom" });
+            processor.EnqueueListing(new PoeTradeListing { Id = "timeout" });
             processor.EnqueueListing(new PoeTradeListing { Id = "skip" });
             processor.EnqueueListing(new PoeTradeListing { Id = "two" });
 
             Assert.True(ProgramRun.WaitFor(() => { lock (sent) return sent.Contains("two"); }, 5000));
+            // A cleared queue ends the loop; started again, it handles new listings.
+            processor.ClearQueue();
+            processor.Start();
+            Assert.True(processor.EnqueueListing(new PoeTradeListing { Id = "one" }));
+            Assert.True(ProgramRun.WaitFor(() => { lock (sent) return sent.Count == 3; }, 5000));
             await processor.StopAsync();
-            Assert.Equal(new[] { "one", "two" }, sent);
-            Assert.Equal(new[] { "boom:price failed" }, errors);
+            Assert.Equal(new[] { "one", "two", "one" }, sent);
+            Assert.Equal(new[] { "boom:price failed", "timeout:price timed out" }, errors);
         }
 
         [Fact]

@@ -143,10 +143,10 @@ namespace JalbeLio
                         await Task.Delay(50, token);
                     }
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (token.IsCancellationRequested)
                 {
-                    // Thrown by the delay on cancellation or by a handler; either way the loop
-                    // ends.
+                    // Only a cancellation of this loop ends it; a handler's own (a timed-out
+                    // request) is reported below like any other error.
                     break; // Cancellation requested
                 }
                 catch (Exception ex)
@@ -176,8 +176,10 @@ namespace JalbeLio
             // Also cancel any in-progress processing
             try
             {
-                // Cancelling here ends the processing loop, not only the current listing.
+                // Cancelling here ends the processing loop, not only the current listing, so the
+                // processor counts as stopped and Start runs it again.
                 _cancellationTokenSource?.Cancel();
+                _isRunning = false;
             }
             catch { }
         }
