@@ -127,6 +127,15 @@ namespace JalbeLio.Tests
             Assert.Equal(-1, request.Status);
             Assert.Null(request.HeaderCollection);
             Assert.Equal((int)RequestStatusCode.ResourceTimedOut, await request.GetAsync(StubSites.Address + "/stub/slow/20000"));
+
+            // The caller's headers go with the form's own content type and Accept.
+            await request.Query(StubSites.Address + "/stub/echo", new Dictionary<string, string> { ["a"] = "b" }, new System.Net.WebHeaderCollection { ["X-Caller"] = "c" });
+            Assert.Equal("application/x-www-form-urlencoded|application/json|c", request.Response);
+            // GetAsync gives the reply's status and lets go of each reply, past the connection limit.
+            Assert.Equal(404, await request.GetAsync(StubSites.Address + "/stub/status/404"));
+            Assert.Equal(-1, await request.GetAsync("http://127.0.0.1:1/nothing"));
+            for (int i = 0; i < 25; i++)
+                Assert.Equal(200, await request.GetAsync(StubSites.Address + "/api/trade/data/leagues"));
         }
 
         [Fact]

@@ -338,19 +338,18 @@ namespace ExileNET.API
 			request.AppendContentType(ContentType.FormData);
 
 			JObject res = await request.GetJsonObjectAsync();
-			// Id, description, category and delve event are read from the nested "league" object.
-			// The flags, dates and rules are read from the root of the reply.
+			// Every field is read from the nested "league" object.
 			return new League
 			{
 				Id = res["league"]?["id"]?.ToObject<string>(),
-				RealTime = res["realtime"]?.ToObject<bool>() ?? false,
-				Event = res["event"]?.ToObject<bool>() ?? false,
-				StartAt = res["startAt"]?.ToObject<string>(),
-				EndAt = res["endAt"]?.ToObject<string>(),
+				RealTime = res["league"]?["realtime"]?.ToObject<bool>() ?? false,
+				Event = res["league"]?["event"]?.ToObject<bool>() ?? false,
+				StartAt = res["league"]?["startAt"]?.ToObject<string>(),
+				EndAt = res["league"]?["endAt"]?.ToObject<string>(),
 				Description = res["league"]?["description"]?.ToObject<string>(),
 				Category = res["league"]?["category"]?.ToObject<string>(),
 				DelveEvent = res["league"]?["delveEvent"]?.ToObject<string>(),
-				RuleSetIds = res["rules"]?.Select(i => i["id"]?.ToObject<string>()).ToList()
+				RuleSetIds = res["league"]?["rules"]?.Select(i => i["id"]?.ToObject<string>()).ToList()
 			};
 		}
 

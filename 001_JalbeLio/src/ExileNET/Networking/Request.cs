@@ -115,7 +115,11 @@ namespace ExileNET.Networking
                 return -1;
             }
 
-            return 200;
+            // The reply's own status; a WebException with no reply is reported as -1.
+            using (response)
+            {
+                return response != null ? (int)response.StatusCode : -1;
+            }
         }
 
         /// <summary>
@@ -129,11 +133,11 @@ namespace ExileNET.Networking
             request.Accept = "application/json";
             // A GET sends no body.
             request.ContentLength = 0;
-            // The caller's headers are applied only when there is at least one. The POST overload
+            // The caller's headers are added only when there is at least one. The POST overload
             // also applies an empty collection.
             if (collection != null && collection.Count > 0)
             {
-                request.Headers = collection;
+                request.Headers.Add(collection);
             }
             ApplyHeaders(request);
 
@@ -170,6 +174,7 @@ namespace ExileNET.Networking
                     // -3. With no response the status is -1 and the headers are null.
                     responseStatus = ex.Response != null ? ex.Response.ContentLength > 0 ? (int)response.StatusCode : -3 : -1;
                     responseHeaderCollection = ex.Response?.Headers;
+                    ex.Response?.Close();
                 }
             }
 
@@ -192,7 +197,7 @@ namespace ExileNET.Networking
             request.Accept = "application/json";
             if (collection != null)
             {
-                request.Headers = collection;
+                request.Headers.Add(collection);
             }
             ApplyHeaders(request);
 
@@ -232,6 +237,7 @@ namespace ExileNET.Networking
                     // Same mapping as the GET overload.
                     responseStatus = ex.Response != null ? ex.Response.ContentLength > 0 ? (int)response.StatusCode : -3 : -1;
                     responseHeaderCollection = ex.Response?.Headers;
+                    ex.Response?.Close();
                 }
             }
 
