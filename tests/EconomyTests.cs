@@ -175,6 +175,14 @@ namespace JalbeLio.Tests
             Assert.True(Pump(() => Get<List<HourlyMarketPrice>>(unknown, "_lastHistory").Count > 1, 20000));
             Get<Panel>(unknown, "panel12").DrawToBitmap(drawn, new System.Drawing.Rectangle(0, 0, drawn.Width, drawn.Height));
             Assert.Equal(0, Get<DataGridView>(unknown, "dgvHistory").Rows.Count);
+
+            // A league chosen before the league list has come (a first start) stays chosen.
+            typeof(PoeEconomyClient).GetField("knownLeagues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            var chosen = new CurrencyHistoryForm(main.EconomyClient);
+            chosen.SetCurrency("Standard", "divine");
+            chosen.Show(main);
+            Assert.True(Pump(() => Get<ComboBox>(chosen, "cmbLeague").Items.Count > 0 && Get<DataGridView>(chosen, "dgvHistory").Rows.Count == 24, 20000));
+            Assert.Equal("Standard", Get<ComboBox>(chosen, "cmbLeague").SelectedItem);
         }
     }
 }

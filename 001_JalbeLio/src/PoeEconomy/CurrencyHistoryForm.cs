@@ -18,6 +18,7 @@ namespace PoeEconomy
         private string? _selectedLeague;
         private string? _selectedCurrencyId;
         private List<HourlyMarketPrice> _lastHistory = new();
+        private volatile int _refreshCount;
 
         // --- UI Controls ---
         protected override bool ShowWithoutActivation => true;
@@ -680,8 +681,9 @@ namespace PoeEconomy
                 // Attached only after DataSource is set, so binding the list does not start its
                 // own refresh. In the fallback path the handler is never attached.
                 cmbLeague.SelectedIndexChanged += OnLeagueSelectionChanged;
-                // An empty league list falls back to the client's default league.
-                _selectedLeague = sortedLeagues.FirstOrDefault() ?? PoeEconomyClient.DefaultLeague;
+                // A listed league set by SetCurrency before the list arrived is kept; otherwise the
+                // first one, and an empty list falls back to the client's default league.
+                _selectedLeague = sortedLeagues.FirstOrDefault(l => string.Equals(l, _selectedLeague, StringComparison.OrdinalIgnoreCase)) ?? sortedLeagues.FirstOrDefault() ?? PoeEconomyClient.DefaultLeague;
                 cmbLeague.SelectedItem = _selectedLeague;
             }
             catch
@@ -711,13 +713,18 @@ namespace PoeEconomy
         {
             if (string.IsNullOrEmpty(_selectedLeague) || string.IsNullOrEmpty(_selectedCurrencyId)) return;
 
+            // Only the latest fetch is shown, so an older one that finishes later is dropped.
+            int refresh = ++_refreshCount;
             try
             {
-                _lastHistory = await _client.GetCurrencyHistoryAsync(_selectedCurrencyId, _selectedLeague!, force).ConfigureAwait(false);
+                var history = await _client.GetCurrencyHistoryAsync(_selectedCurrencyId, _selectedLeague!, force).ConfigureAwait(false);
+                if (refresh != _refreshCount) return;
+                _lastHistory = history;
                 UpdateHistoryList();
             }
             catch
             {
+                if (refresh != _refreshCount) return;
                 // On any failure the stale rows are dropped rather than kept.
                 _lastHistory = new List<HourlyMarketPrice>();
                 UpdateHistoryList();
