@@ -147,8 +147,7 @@ namespace JalbeLio
         {
             // Only the first call for a control records its colors. Later calls return that first
             // snapshot, so running Apply again on the same form still compares against the colors
-            // from before any theming. Nothing here removes entries, so every stashed control
-            // stays referenced for the life of the process.
+            // from before any theming. An entry is removed when its control is disposed.
             if (!_stash_Control_ToOrig.TryGetValue(c, out var o))
             {
                 o = new Orig
@@ -166,6 +165,7 @@ namespace JalbeLio
                     o.UseVisualStylesBackColor = gb.UseVisualStylesBackColor;
 
                 _stash_Control_ToOrig[c] = o;
+                c.Disposed += (sender, e) => _stash_Control_ToOrig.Remove(c);
             }
             return o;
         }
@@ -302,7 +302,7 @@ namespace JalbeLio
             }
             else if (c is Label lbl)
             {
-                ApplyLabel(lbl);
+                ApplyLabel(lbl, o);
             }
             else if (c is StatusStrip ss)
             {
@@ -566,8 +566,12 @@ namespace JalbeLio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void ApplyLabel(Label lbl)
+        private static void ApplyLabel(Label lbl, Orig o)
         {
+            // A skipped label keeps the colours it was designed with, not the reset defaults.
+            lbl.ForeColor = o.ForeColor;
+            lbl.BackColor = o.BackColor;
+
             if (lbl.Text == Strings.SeTimeDelay) return;
             if (lbl.Text == Strings.SeDefRadius) return;
 
