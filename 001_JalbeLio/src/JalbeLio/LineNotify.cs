@@ -59,7 +59,7 @@ namespace JalbeLio
         private void linkLabelToken_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             linkLabelToken.LinkColor = Color.FromArgb(75, 75, 255);
-            Process.Start("https://notify-bot.line.me/oauth/authorize?response_type=code&client_id=YOUR_CLIENT_ID&redirect_uri=http://localhost:" + main.Settings.GetLineToken() + "/Callback/&scope=notify&state=NO_STATE");
+            Process.Start("https://notify-bot.line.me/oauth/authorize?response_type=code&client_id=YOUR_CLIENT_ID&redirect_uri=http://localhost/Callback/&scope=notify&state=NO_STATE");
         }
 
         /// <summary>
