@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Drawing;
@@ -217,7 +218,8 @@ public sealed partial class DxOverlay : IDisposable
         this.IsEnabled = func2;
         this.AntialiasMode = antialiasMode;
 
-        ClassName = string.Format(CultureInfo.InvariantCulture, "{0:X}", GetType().GetHashCode());
+        // One window class per overlay, bound to its own window procedure.
+        ClassName = string.Format(CultureInfo.InvariantCulture, "{0:X}", GetHashCode());
         WndProcImpl = WndProc;
 
         Graphics = new DxGraphics(this);
@@ -235,6 +237,7 @@ public sealed partial class DxOverlay : IDisposable
 
     private void InitializeImagingFactory()
     {
+        ImagingFactory?.Dispose();
         ImagingFactory = new SharpDX.WIC.ImagingFactory();
     }
 
@@ -354,18 +357,24 @@ public sealed partial class DxOverlay : IDisposable
         }
     }
 
+    // Runs on a worker thread after a resize, so it and Render never run at once.
+    [MethodImpl(MethodImplOptions.Synchronized)]
     private void RecreateLayeredResources()
     {
-        DisposeBackBuffer();
+        DisposeRenderAndBackBuffer();
         DisposeLayeredWindow();
         InitializeImagingFactory();
         InitializeBackBuffer();
+        // The render target draws into the new buffer; on the first start CreateResources makes it.
+        if (FactoryD2D != null)
+            InitializeRenderTarget();
         InitializeLayeredWindow();
     }
 
     private void CreateResources()
     {
         DisposeRenderAndBackBuffer();
+        DisposeLayeredWindow();
 
         InitializeWindow();
         InitializeFactory();
@@ -392,6 +401,7 @@ public sealed partial class DxOverlay : IDisposable
         }
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public void Render()
     {
         if (WicTarget == null)
@@ -410,6 +420,10 @@ public sealed partial class DxOverlay : IDisposable
         if (CustomRender != null)
             CustomRender(Graphics);
 
+        // A render that closed the overlay has disposed its target already.
+        if (WicTarget == null)
+            return;
+
         d.Dispose();
 
         if (Buffer == null)
@@ -419,15 +433,17 @@ public sealed partial class DxOverlay : IDisposable
 
         IntPtr d0 = r.Data.DataPointer;
 
-        byte[] bytes = new byte[Width * Height * 4];
-        Marshal.Copy(d0, bytes, 0, Width * Height * 4);
+        // The buffer and the DIB keep the size they were made with until a resize rebuilds them.
+        SharpDX.Size2 made = Buffer.Size;
+        byte[] bytes = new byte[made.Width * made.Height * 4];
+        Marshal.Copy(d0, bytes, 0, made.Width * made.Height * 4);
         r.Dispose();
 
-        Marshal.Copy(bytes, 0, BitmapBits, Width * Height * 4);
+        Marshal.Copy(bytes, 0, BitmapBits, made.Width * made.Height * 4);
 
         POINT ptSrc = new POINT(0, 0);
         POINT ptDst = new POINT(X, Y);
-        SIZE size = new SIZE(Width, Height);
+        SIZE size = new SIZE(made.Width, made.Height);
         BLENDFUNCTION blend = new BLENDFUNCTION();
         blend.BlendOp = 0x00; blend.SourceConstantAlpha = 255; blend.AlphaFormat = 0x01;
 
@@ -484,6 +500,7 @@ public sealed partial class DxOverlay : IDisposable
         ResetResources();
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     private void ResetResources()
     {
         DisposeRenderAndBackBuffer();
@@ -540,7 +557,10 @@ public sealed partial class DxOverlay : IDisposable
 
     private void DisposeFactory()
     {
+        FactoryD2D?.Dispose();
         FactoryD2D = null;
+        FactoryDWrite?.Dispose();
+        FactoryDWrite = null;
     }
 
     private void DisposeBackBuffer()
@@ -554,11 +574,13 @@ public sealed partial class DxOverlay : IDisposable
 
     private void DisposeRenderTarget()
     {
+        WicTarget?.Dispose();
         WicTarget = null;
     }
 
     private void DisposeImagingFactory()
     {
+        ImagingFactory?.Dispose();
         ImagingFactory = null;
     }
 

@@ -179,6 +179,10 @@ namespace JalbeLio
             }
 
             var gameWindow = gameProcess.MainWindowHandle;
+            foreach (var process in processes)
+            {
+                process.Dispose();
+            }
             // Any other foreground window closes the overlay, so it never draws over other
             // applications.
             if (gameWindow != Main.GetForegroundWindow())
@@ -204,7 +208,8 @@ namespace JalbeLio
                 }
                 catch (Exception e)
                 {
-                    MessageBox.Show(e.Message + "\r\n" + e.StackTrace);
+                    // Reported without a modal box, which would stop the frames that follow.
+                    Debug.WriteLine(e.Message + "\r\n" + e.StackTrace);
                 }
             }
         }
