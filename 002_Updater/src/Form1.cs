@@ -467,14 +467,15 @@ namespace Updater
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            // A second click after cancelling, or a click after a failure, closes the window.
-            if (_cancellation.IsCancellationRequested || btnCancel.Text == "關閉")
+            // A click after a failure closes the window. After cancelling, the update closes it
+            // itself once the old files are back, so a second request waits for that.
+            if (btnCancel.Text == "關閉")
             {
                 CloseUpdater();
                 return;
             }
 
-            if (_updateSucceeded)
+            if (_updateSucceeded || _cancellation.IsCancellationRequested)
             {
                 return;
             }
