@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace JalbeLio.Tests
@@ -78,6 +79,33 @@ namespace JalbeLio.Tests
         public static void Click(string window, int x, int y)
         {
             Process.Start(new ProcessStartInfo("xdotool", "mousemove --window " + window + " " + x + " " + y + " click 1") { UseShellExecute = false }).WaitForExit();
+        }
+
+        [StructLayout(LayoutKind.Sequential, Size = 192)]
+        private struct XClientMessageEvent
+        {
+            public int type;
+            public IntPtr serial;
+            public int send_event;
+            public IntPtr display;
+            public IntPtr window;
+            public IntPtr message_type;
+            public int format;
+            public IntPtr protocol;
+        }
+
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")] private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, ref XClientMessageEvent message);
+        [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>Asks the window to close, as a window manager's close button does.</summary>
+        public static void CloseWindow(string window)
+        {
+            var display = XOpenDisplay(null);
+            var message = new XClientMessageEvent { type = 33, window = (IntPtr)long.Parse(window), message_type = XInternAtom(display, "WM_PROTOCOLS", false), format = 32, protocol = XInternAtom(display, "WM_DELETE_WINDOW", false) };
+            XSendEvent(display, message.window, false, IntPtr.Zero, ref message);
+            XCloseDisplay(display);
         }
 
         public void Dispose()

@@ -1,5 +1,6 @@
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -58,6 +59,33 @@ namespace JalbeLio.Tests
                 Assert.False(File.Exists(run.PathOf("big.bin")));
                 Assert.Empty(Directory.GetDirectories(run.Folder, ".update-*"));
                 Assert.True(File.Exists(run.PathOf("PBUpdate.zip")));
+                Assert.True(ProgramRun.WaitFor(() => run.ProcessesRunning("JalbeLio.exe").Length > 0, 60000));
+            }
+        }
+
+        [Fact]
+        public void CloseAfterCancelWhileInstalling_WaitsForTheRollback_AndStartsOldJalbeLio()
+        {
+            using (var run = new ProgramRun())
+            {
+                var files = Enumerable.Range(0, 3000).Select(i => "files/f" + i.ToString("0000") + ".txt").ToArray();
+                Directory.CreateDirectory(run.PathOf("files"));
+                foreach (var file in files)
+                    File.WriteAllText(run.PathOf(file), "old");
+                MakeArchive(run.PathOf("PBUpdate.zip"), files.Select(f => (f, Encoding.UTF8.GetBytes("new"))).ToArray());
+                // The cancel test's zombie JalbeLio would hold this updater in its closing step.
+                Assert.True(ProgramRun.WaitFor(() => System.Diagnostics.Process.GetProcessesByName("JalbeLio").Length == 0, 60000));
+
+                run.Start("Updater.exe", "JalbeLio.exe");
+                string window = null;
+                Assert.True(ProgramRun.WaitFor(() => (window = ProgramRun.FindWindow("^JalbeLio [^ -~]+$")) != null, 60000));
+                // A third of the files are swapped: cancel, then close the window at once.
+                Assert.True(ProgramRun.WaitFor(() => { try { return File.ReadAllText(run.PathOf(files[1000])) == "new"; } catch (IOException) { return false; } }, 60000));
+                ProgramRun.Click(window, 400, 210);
+                ProgramRun.CloseWindow(window);
+
+                Assert.True(run.Process.WaitForExit(60000));
+                Assert.All(files, f => Assert.Equal("old", File.ReadAllText(run.PathOf(f))));
                 Assert.True(ProgramRun.WaitFor(() => run.ProcessesRunning("JalbeLio.exe").Length > 0, 60000));
             }
         }
