@@ -357,7 +357,7 @@ public sealed partial class DxOverlay : IDisposable
         }
     }
 
-    // Runs on a worker thread after a resize, so it and Render never run at once.
+    // After a resize this runs on a worker thread; it and Render never run at once.
     [MethodImpl(MethodImplOptions.Synchronized)]
     private void RecreateLayeredResources()
     {
