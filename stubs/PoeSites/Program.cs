@@ -153,8 +153,8 @@ app.MapPost("/stub/exchange/{realm}/{league}/{hourId}/drop-once", (string realm,
 app.MapGet("/stub/exchange/{realm}/{league}/{hourId}/hits", (string realm, string league, long hourId) =>
     Results.Text((hits.TryGetValue(realm + "/" + league + "/" + hourId, out var count) ? count : 0).ToString()));
 
-// Replies of a given status, with the body given (or none), a reply that comes late and one
-// that echoes the request: for the client's handling of error replies, timeouts and headers.
+// Replies of a given status, with the body given (or none), and a reply that comes late: for
+// the client's handling of error replies and timeouts.
 app.MapMethods("/stub/status/{code}", new[] { "GET", "POST" }, async (HttpContext context, int code, [Microsoft.AspNetCore.Mvc.FromQuery] string body) =>
 {
     var bytes = Encoding.UTF8.GetBytes(body ?? "");
@@ -164,7 +164,7 @@ app.MapMethods("/stub/status/{code}", new[] { "GET", "POST" }, async (HttpContex
     await context.Response.Body.WriteAsync(bytes);
 });
 app.MapGet("/stub/slow/{ms}", async (int ms) => { await Task.Delay(ms); return Results.Text("{}", "application/json"); });
-// The content type and headers a request came with.
+// The content type and headers a request came with: for the client's own and caller's headers.
 app.MapMethods("/stub/echo", new[] { "GET", "POST" }, (HttpRequest request) => Results.Text(request.ContentType + "|" + request.Headers.Accept + "|" + request.Headers["X-Caller"], "application/json"));
 
 app.Run();
