@@ -60,23 +60,23 @@ namespace JalbeLio.Tests
         {
             var leagues = await api.GetTradeLeaguesAsync();
             Assert.Equal(new[] { "Standard|pc|Standard", "Hardcore|pc|Hardcore" }, leagues.Select(l => l.Id + "|" + l.Realm + "|" + l.Text));
-            var stats = await api.getstat();
+            var stats = await api.GetTradeStatsAsync();
             Assert.Equal(new[] { "explicit.stat_1", "explicit.stat_2", "implicit.stat_3" }, stats.Select(s => s.id));
             Assert.Equal("+# to Strength", stats[2].text);
             Assert.Equal("implicit", stats[2].type);
         }
 
         [Fact]
-        public async Task PriceSite_PriceOfALabel_AndCreateGivesEmptyOnFailure()
+        public async Task PriceSite_PriceOfALabel_AndGetTextGivesEmptyOnFailure()
         {
-            var price = Assert.Single(await api.It("Tabula%20Rasa"));
+            var price = Assert.Single(await api.GetPricesAsync("Tabula%20Rasa"));
             Assert.Equal(("chaos", 10.5, 14.0), (price.currency, price.min, price.max));
-            var onlyMin = Assert.Single(await api.It("Headhunter"));
+            var onlyMin = Assert.Single(await api.GetPricesAsync("Headhunter"));
             Assert.Equal(0, onlyMin.max);
 
-            Assert.Contains("\"min\":10.5", await api.create("https://www.poeprices.info/api?l=Tabula%20Rasa"));
-            Assert.Equal("", await api.create("https://www.poeprices.info/stub/status/500?body=oops"));
-            Assert.Equal("", await api.create("not a url"));
+            Assert.Contains("\"min\":10.5", await api.GetTextAsync("https://www.poeprices.info/api?l=Tabula%20Rasa"));
+            Assert.Equal("", await api.GetTextAsync("https://www.poeprices.info/stub/status/500?body=oops"));
+            Assert.Equal("", await api.GetTextAsync("not a url"));
         }
 
         [Fact]
@@ -88,8 +88,8 @@ namespace JalbeLio.Tests
             Assert.Equal("2026-10-31T20:00:00Z", season[0].StartAt);
             Assert.True(season[1].Event);
             Assert.Equal(new[] { "NoParties" }, season[1].RuleSetIds);
-            Assert.Equal(6, (await api.GetLeaguesAsyncx()).Count);
-            Assert.Single(await api.GetLeaguesAsyncx(ExileNET.Enums.Platform.Xbox));
+            Assert.Equal(6, (await api.GetAllLeaguesAsync()).Count);
+            Assert.Single(await api.GetAllLeaguesAsync(ExileNET.Enums.Platform.Xbox));
 
             var hardcore = await api.GetLeagueAsync("Hardcore");
             Assert.Equal(("Hardcore", true, "Standard"), (hardcore.Id, hardcore.RealTime, hardcore.Category));

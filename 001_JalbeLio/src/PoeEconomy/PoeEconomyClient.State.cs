@@ -550,7 +550,7 @@ namespace PoeEconomy
                     return;
                 }
             }
-            var leagues = await new ExileNET.API.ExileAPI(null, "JalbeLio").GetLeaguesAsyncx().ConfigureAwait(false);
+            var leagues = await new ExileNET.API.ExileAPI(null, "JalbeLio").GetAllLeaguesAsync().ConfigureAwait(false);
             lock (KnownLeaguesLock)
             {
                 knownLeagues = leagues.Select(league => league.Id).Where(id => !string.IsNullOrEmpty(id)).Distinct().ToList();

@@ -11,7 +11,7 @@ using System.IO;
 using System.Linq;
 using ExileNET.Utilities.Parsers;
 using ExileNET.TradeLeagues;
-using ExileNET.Trade_Data_Statss;
+using ExileNET.Trade_Data_Stats;
 using ExileNET.Py_Data;
 using ExileNET.Ladders;
 using ExileNET.PVP;
@@ -21,7 +21,7 @@ namespace ExileNET.API
 {
 	/// <summary>
 	/// Wraps the game's web services. Every Request built here carries the same access token and
-	/// user agent given to the constructor; create sends its own request without them.
+	/// user agent given to the constructor; GetTextAsync sends its own request without them.
 	/// </summary>
 	public class ExileAPI
 	{
@@ -132,11 +132,11 @@ namespace ExileNET.API
 			return leagues;
 		}
 
-		public async Task<List<Py_DataResult>> It(string LabelName)
+		public async Task<List<Py_DataResult>> GetPricesAsync(string labelName)
 		{
-			// LabelName goes into the query string exactly as given, so the caller must supply it
+			// labelName goes into the query string exactly as given, so the caller must supply it
 			// already URL-encoded.
-			string url = $"https://www.poeprices.info/api?l={LabelName}&i=/img/poeprices.info.favicon.fa8bd2a1.png&w=1400x&h=/";
+			string url = $"https://www.poeprices.info/api?l={labelName}&i=/img/poeprices.info.favicon.fa8bd2a1.png&w=1400x&h=/";
 			Request request = new Request(_accessToken, _userAgent, url);
 			request.SetMethod(HttpMethod.Get);
 			request.AppendContentType(ContentType.Json);
@@ -151,13 +151,13 @@ namespace ExileNET.API
 			{
 				// Missing "max" or "min" values become 0, so a zero price can also mean the field
 				// was absent.
-				Py_DataResult tradeLeague = new Py_DataResult
+				Py_DataResult price = new Py_DataResult
 				{
 					currency = child["currency"]?.ToObject<string>(),
 					max = child["max"]?.ToObject<double>() ?? 0,
 					min = child["min"]?.ToObject<double>() ?? 0
 				};
-				results.Add(tradeLeague);
+				results.Add(price);
 			}
 			return results;
 		}
@@ -166,7 +166,7 @@ namespace ExileNET.API
 		/// Any failure, whether a bad URL, a network error or an error status, is swallowed and
 		/// returns an empty string. Callers cannot tell a failure from an empty body.
 		/// </summary>
-		public async Task<string> create(string Url)
+		public async Task<string> GetTextAsync(string url)
 		{
 			HttpWebRequest httpWebRequest = null;
 			WebResponse webResponse = null;
@@ -174,7 +174,7 @@ namespace ExileNET.API
 			StreamReader sr = null;
 			try
 			{
-				httpWebRequest = ((HttpWebRequest)WebRequest.Create(JalbeLio.SiteAddresses.Resolve(Url)));
+				httpWebRequest = ((HttpWebRequest)WebRequest.Create(JalbeLio.SiteAddresses.Resolve(url)));
 				httpWebRequest.Referer = "https://www.poeprices.info/";
 				httpWebRequest.ContentType = "application/x-www-form-urlencoded";
 				httpWebRequest.Method = "GET";
@@ -195,7 +195,7 @@ namespace ExileNET.API
 			}
 		}
 
-		public async Task<List<ExileNET.Trade_Data_Statss.Trade_Data_StatsResult>> getstat()
+		public async Task<List<Trade_Data_StatsResult>> GetTradeStatsAsync()
 		{
 			string url = $"https://www.pathofexile.com/api/trade/data/stats";
 			Request request = new Request(_accessToken, _userAgent, url);
@@ -204,22 +204,22 @@ namespace ExileNET.API
 			request.AppendContentType(ContentType.FormData);
 
 			JObject re = JsonParser.Parse(await request.GetResponseAsync());
-			var offerings = new List<Trade_Data_StatsResult>();
+			var stats = new List<Trade_Data_StatsResult>();
 
 			// Flattens the "entries" of every group under "result" into one list, so the grouping
 			// is lost. Each entry must be a JSON object or the cast throws.
 			foreach (JObject child in re["result"].Children().SelectMany(root => root["entries"].Children()))
 			{
-				Trade_Data_StatsResult offering = new Trade_Data_StatsResult
+				Trade_Data_StatsResult stat = new Trade_Data_StatsResult
 				{
 					id = child["id"]?.ToObject<string>(),
 					text = child["text"]?.ToObject<string>(),
 					type = child["type"]?.ToObject<string>(),
 				};
-				offerings.Add(offering);
+				stats.Add(stat);
 			}
 
-			return offerings;
+			return stats;
 		}
 
 		public async Task<List<League>> GetLeaguesAsync(Platform platform = Platform.Pc)
@@ -297,7 +297,7 @@ namespace ExileNET.API
 		/// <summary>
 		/// Only filters by realm, so leagues of every type are returned.
 		/// </summary>
-		public async Task<List<League>> GetLeaguesAsyncx(Platform platform = Platform.Pc)
+		public async Task<List<League>> GetAllLeaguesAsync(Platform platform = Platform.Pc)
 		{
 			string url = $"https://api.pathofexile.com/leagues?realm={platform.ToString().ToLower()}";
 			Request request = new Request(_accessToken, _userAgent, url);

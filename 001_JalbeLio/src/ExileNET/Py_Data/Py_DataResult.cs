@@ -9,10 +9,10 @@ namespace ExileNET.Py_Data
             // The label is read from "type", not from "label".
             Label = (string)jsonResult["type"];
             JArray result = (JArray)jsonResult["result"];
-            ResultEntriess = new List<py_data_ResultEntries>();
+            ResultEntries = new List<py_data_ResultEntries>();
             // A missing "result" key throws here, and so does an element that is not an object.
             foreach (JObject u in result)
-                ResultEntriess.Add(new py_data_ResultEntries(u));
+                ResultEntries.Add(new py_data_ResultEntries(u));
         }
 
         /// <summary>
@@ -30,6 +30,6 @@ namespace ExileNET.Py_Data
 
         public string Label { get; internal set; }
 
-        public List<py_data_ResultEntries> ResultEntriess { get; internal set; }
+        public List<py_data_ResultEntries> ResultEntries { get; internal set; }
     }
 }

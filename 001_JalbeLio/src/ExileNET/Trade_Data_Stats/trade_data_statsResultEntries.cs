@@ -1,5 +1,5 @@
 using Newtonsoft.Json.Linq;
-namespace ExileNET.Trade_Data_Statss
+namespace ExileNET.Trade_Data_Stats
 {
     public class trade_data_statsResultEntries
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-namespace ExileNET.Trade_Data_Statss
+namespace ExileNET.Trade_Data_Stats
 {
     public class Trade_Data_StatsResult
     {
@@ -10,7 +10,7 @@ namespace ExileNET.Trade_Data_Statss
             Label = (string)jsonResult["label"];
             // This keeps the order of "entries". A missing "entries" key throws, and every element
             // must be a JSON object.
-            ResultEntriess = (from u in jsonResult["entries"] select new trade_data_statsResultEntries((JObject)u)).ToList();
+            ResultEntries = (from u in jsonResult["entries"] select new trade_data_statsResultEntries((JObject)u)).ToList();
         }
 
         /// <summary>
@@ -28,6 +28,6 @@ namespace ExileNET.Trade_Data_Statss
 
         public string Label { get; internal set; }
 
-        public List<trade_data_statsResultEntries> ResultEntriess { get; internal set; }
+        public List<trade_data_statsResultEntries> ResultEntries { get; internal set; }
     }
 }
