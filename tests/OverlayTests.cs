@@ -33,7 +33,7 @@ namespace JalbeLio.Tests
                 var window = Process.GetProcessById(process.Id).MainWindowHandle;
                 SetWindowPos(window, IntPtr.Zero, 10, 20, 1920, 1080, 0);
                 Assert.Equal(new Rectangle(10, 20, 1920, 1080), Main.GetGameBounds());
-                Assert.Equal(new Rectangle(35, 35, 1850, 1010), new ShowArrow.OverlayArea().v(35, 35));
+                Assert.Equal(new Rectangle(35, 35, 1850, 1010), new ShowArrow.OverlayArea().InsetBounds(35, 35));
 
                 SetForegroundWindow(window);
                 Assert.Equal(window, Main.GetForegroundWindow());

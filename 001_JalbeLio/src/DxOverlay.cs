@@ -189,33 +189,33 @@ public sealed partial class DxOverlay : IDisposable
     public DxOverlay(JalbeLio.Main m, ShowText s)
         : this(
             m,
-            delegate() { if (s == null) s = m.ingameState.dTexts.showTexts[0]; return s.i().OvelayOpen; },
+            delegate() { if (s == null) s = m.ingameState.drawTexts.showTexts[0]; return s.DrawSettings().OverlayOpen; },
             () => true,
             SharpDX.Direct2D1.AntialiasMode.Aliased)
     {
         if (s == null)
-            s = m.ingameState.dTexts.showTexts[0];
+            s = m.ingameState.drawTexts.showTexts[0];
 
-        this.Start(s.i().X, s.i().Y, s.i().W, s.i().H);
+        this.Start(s.DrawSettings().X, s.DrawSettings().Y, s.DrawSettings().W, s.DrawSettings().H);
     }
 
     public DxOverlay(JalbeLio.Main m, ShowArrow s)
         : this(
             m,
-            () => s.toedit.OvelayOpen,
+            () => s.overlayText.OverlayOpen,
             () => true,
             SharpDX.Direct2D1.AntialiasMode.Aliased)
     {
-        var bounds = s.ovGraphics.v(s.ExAr, s.EyAr);
+        var bounds = s.overlayArea.InsetBounds(s.InsetX, s.InsetY);
         this.Start(bounds.X, bounds.Y, bounds.Width, bounds.Height);
     }
 
-    private DxOverlay(JalbeLio.Main m, Func<bool> func, Func<bool> func2, SharpDX.Direct2D1.AntialiasMode antialiasMode)
+    private DxOverlay(JalbeLio.Main m, Func<bool> isVisible, Func<bool> isEnabled, SharpDX.Direct2D1.AntialiasMode antialiasMode)
     {
         this.Main = m;
 
-        this.IsVisible = func;
-        this.IsEnabled = func2;
+        this.IsVisible = isVisible;
+        this.IsEnabled = isEnabled;
         this.AntialiasMode = antialiasMode;
 
         // One window class per overlay, bound to its own window procedure.
@@ -226,10 +226,10 @@ public sealed partial class DxOverlay : IDisposable
 
         timer = new System.Windows.Forms.Timer();
         timer.Interval = 30;
-        timer.Tick += new EventHandler(OnUpdateTickify);
+        timer.Tick += new EventHandler(OnUpdateTick);
     }
 
-    private void OnUpdateTickify(object sender, EventArgs a)
+    private void OnUpdateTick(object sender, EventArgs a)
     {
         if (IsEnabled() && IsVisible())
             this.Render();
@@ -384,17 +384,17 @@ public sealed partial class DxOverlay : IDisposable
         InitializeLayeredWindow();
     }
 
-    private void Start(int ovRealX, int ovRealY, int ovTrueWidth, int ovTrueHeight)
+    private void Start(int x, int y, int width, int height)
     {
         if (!Started && (Graphics != null))
         {
-            if (Width != ovTrueWidth)
+            if (Width != width)
             {
                 Graphics.Dispose();
                 Graphics = new DxGraphics(this);
             }
 
-            OnUpdate(ovRealX, ovRealY, ovTrueWidth, ovTrueHeight);
+            OnUpdate(x, y, width, height);
 
             timer.Enabled = true;
             Started = true;
@@ -407,10 +407,10 @@ public sealed partial class DxOverlay : IDisposable
         if (WicTarget == null)
             return;
 
-        if ((WicTarget.IsDisposed == true) || (Buffer == null) || (Buffer.IsDisposed == true) || (FactoryD2D == null) || (FactoryD2D.IsDisposed == true))
+        if (WicTarget.IsDisposed || (Buffer == null) || Buffer.IsDisposed || (FactoryD2D == null) || FactoryD2D.IsDisposed)
             return;
 
-        DrawingTransaction d = new DrawingTransaction(WicTarget);
+        DrawingTransaction transaction = new DrawingTransaction(WicTarget);
 
         WicTarget.AntialiasMode = AntialiasMode;
         WicTarget.TextAntialiasMode = SharpDX.Direct2D1.TextAntialiasMode.Aliased;
@@ -424,20 +424,20 @@ public sealed partial class DxOverlay : IDisposable
         if (WicTarget == null)
             return;
 
-        d.Dispose();
+        transaction.Dispose();
 
         if (Buffer == null)
             return;
 
-        SharpDX.WIC.BitmapLock r = Buffer.Lock(SharpDX.WIC.BitmapLockFlags.Read);
+        SharpDX.WIC.BitmapLock bitmapLock = Buffer.Lock(SharpDX.WIC.BitmapLockFlags.Read);
 
-        IntPtr d0 = r.Data.DataPointer;
+        IntPtr data = bitmapLock.Data.DataPointer;
 
         // The buffer and the DIB keep the size they were made with until a resize rebuilds them.
         SharpDX.Size2 made = Buffer.Size;
         byte[] bytes = new byte[made.Width * made.Height * 4];
-        Marshal.Copy(d0, bytes, 0, made.Width * made.Height * 4);
-        r.Dispose();
+        Marshal.Copy(data, bytes, 0, made.Width * made.Height * 4);
+        bitmapLock.Dispose();
 
         Marshal.Copy(bytes, 0, BitmapBits, made.Width * made.Height * 4);
 
@@ -514,7 +514,7 @@ public sealed partial class DxOverlay : IDisposable
     {
         DisposeImagingFactory();
         DisposeLayeredWindow();
-        DisposeV_LayeredWindow();
+        DisposeTimer();
     }
 
     private void ReleaseWindowResources()
@@ -527,11 +527,11 @@ public sealed partial class DxOverlay : IDisposable
 
     public void Dispose()
     {
-        if (this._disposed == true)
+        if (this._disposed)
             return;
 
         if (Main != null)
-            Main.main_Que_DevAids_Frx(this);
+            Main.OverlayDisposed(this);
 
         this.ReleaseResources();
         this.ReleaseWindowResources();
@@ -584,7 +584,7 @@ public sealed partial class DxOverlay : IDisposable
         ImagingFactory = null;
     }
 
-    private void DisposeV_LayeredWindow()
+    private void DisposeTimer()
     {
         timer?.Dispose();
     }

@@ -24,10 +24,10 @@ namespace JalbeLio
         /// The overlay's inset from the game window's edges, and its open state, as DxOverlay
         /// reads them.
         /// </summary>
-        public int ExAr = 35;
-        public int EyAr = 35;
-        public ShowText toedit = new ShowText { OvelayOpen = true };
-        public readonly OverlayArea ovGraphics = new OverlayArea();
+        public int InsetX = 35;
+        public int InsetY = 35;
+        public ShowText overlayText = new ShowText { OverlayOpen = true };
+        public readonly OverlayArea overlayArea = new OverlayArea();
         private IContainer components;
         private Panel panel1;
         private Timer timer1;
@@ -81,11 +81,11 @@ namespace JalbeLio
         private void UpdateOverlaySize()
         {
             // Inset 35 px on every side, e.g. 1920x1080 bounds give 1850x1010 at (35, 35).
-            Size overlaySize = new Size(Main.GetGameBounds().Width - 70, Main.GetGameBounds().Height - 70);
-            Location = new Point(35, 35);
+            Size overlaySize = new Size(Main.GetGameBounds().Width - 2 * InsetX, Main.GetGameBounds().Height - 2 * InsetY);
+            Location = new Point(InsetX, InsetY);
             Size = overlaySize;
-            _directxPOEOverlay.OnUpdate(ExAr, EyAr, overlaySize.Width, overlaySize.Height);
-            Location = new Point(35, 35);
+            _directxPOEOverlay.OnUpdate(InsetX, InsetY, overlaySize.Width, overlaySize.Height);
+            Location = new Point(InsetX, InsetY);
         }
 
         private void ShowArrow_Paint(object sender, PaintEventArgs e)
@@ -119,7 +119,7 @@ namespace JalbeLio
         /// </summary>
         public class OverlayArea
         {
-            public Rectangle v(int insetX, int insetY)
+            public Rectangle InsetBounds(int insetX, int insetY)
             {
                 Rectangle game = Main.GetGameBounds();
                 return new Rectangle(insetX, insetY, game.Width - 2 * insetX, game.Height - 2 * insetY);
@@ -135,7 +135,7 @@ namespace JalbeLio
         {
             if (disposing)
             {
-                toedit.OvelayOpen = false;
+                overlayText.OverlayOpen = false;
                 if (components != null)
                 {
                     components.Dispose();

@@ -7,7 +7,7 @@ namespace JalbeLio
     /// </summary>
     public class ShowText
     {
-        public bool OvelayOpen { get; set; }
+        public bool OverlayOpen { get; set; }
         public int X { get; set; }
         public int Y { get; set; }
         public int W { get; set; }
@@ -16,7 +16,7 @@ namespace JalbeLio
         /// <summary>
         /// The settings the overlay is drawn with: this text's own.
         /// </summary>
-        public ShowText i()
+        public ShowText DrawSettings()
         {
             return this;
         }
@@ -27,7 +27,7 @@ namespace JalbeLio
     /// </summary>
     public class IngameState
     {
-        public DrawTexts dTexts = new DrawTexts();
+        public DrawTexts drawTexts = new DrawTexts();
     }
 
     public class DrawTexts
