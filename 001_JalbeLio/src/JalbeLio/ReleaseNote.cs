@@ -10,10 +10,10 @@ namespace JalbeLio
 {
     internal class ReleaseNote : Form
     {
-        public ReleaseNote(Main obj)
+        public ReleaseNote(Main main)
         {
             this.InitializeComponent();
-            this.mainForm = obj;
+            this.mainForm = main;
             // The notes ship beside the program as a plain text file.
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReleaseNotes.txt");
             if (File.Exists(path))

@@ -41,14 +41,14 @@ namespace JalbeLio
 		/// Marshal.GetLastWin32Error.
 		/// </summary>
 		[DllImport("user32.dll", SetLastError = true)]
-		private static extern int SetWindowLong(IntPtr hwnd, int _nIndex, int dwNewLong);
+		private static extern int SetWindowLong(IntPtr hwnd, int nIndex, int dwNewLong);
 
 		[DllImport("user32.dll", SetLastError = true)]
-		private static extern int GetWindowLong(IntPtr hwnd, int _nIndex);
+		private static extern int GetWindowLong(IntPtr hwnd, int nIndex);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public ShowMsg(string text, bool isError = true, int maxWidth = 0, int fOpacity = 0, int timeToHide = 0)
-			: this(SystemFonts.MessageBoxFont, text, isError, fOpacity)
+		public ShowMsg(string text, bool isError = true, int maxWidth = 0, int opacity = 0, int timeToHide = 0)
+			: this(SystemFonts.MessageBoxFont, text, isError, opacity)
 		{
 			// Zero keeps the defaults: 400 pixels wide at most, hidden after four seconds.
 			if (maxWidth > 0)
@@ -72,8 +72,8 @@ namespace JalbeLio
 			this.Opacity = isFade ? 0.0 : this.targetOpacity;
 			this.LabelInfo.Font = font;
 			this.LabelInfo.Text = message;
-			this.LabelInfo.ForeColor = isError ? Color.FromArgb(255, 120, 120) : Color.FromArgb(0xDD, 0xD6, 0xC5);
-			this.BackColor = isError ? Color.FromArgb(60, 20, 20) : Color.FromArgb(30, 30, 30);
+			this.LabelInfo.ForeColor = isError ? Color.FromArgb(255, 120, 120) : UiTheme.AppInputTextAndBorderColor;
+			this.BackColor = isError ? Color.FromArgb(60, 20, 20) : UiTheme.Background;
 			this.Size = this.MeasureText(message);
 			// Only one message is shown at a time: a new one closes the one before it.
 			if (currentForm != null && !currentForm.IsDisposed)

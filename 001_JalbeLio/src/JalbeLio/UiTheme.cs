@@ -93,15 +93,15 @@ namespace JalbeLio
         // Light highlight for the urgent/on state
         private static readonly int _highlightBackArgb = Rgb(255, 255, 192);
 
-        private static readonly System.Reflection.MethodInfo UpdateUseVisualStylesBackcolor_MethodInfo =
+        private static readonly System.Reflection.MethodInfo _updateUseVisualStylesBackcolorMethod =
             typeof(ToolStripItem).GetMethod("UpdateUseVisualStylesBackcolor", BindingFlags.Instance | BindingFlags.NonPublic);
 
         /// <summary>
         /// These collections are shared across every form and have no locking, so Apply must run on
         /// the UI thread.
         /// </summary>
-        private static readonly Dictionary<Control, Orig> _stash_Control_ToOrig = new Dictionary<Control, Orig>();
-        private static readonly Dictionary<ToolStripItem, Orig> _stash_ToolStripItem_ToOrig = new Dictionary<ToolStripItem, Orig>();
+        private static readonly Dictionary<Control, Orig> _controlOriginals = new Dictionary<Control, Orig>();
+        private static readonly Dictionary<ToolStripItem, Orig> _toolStripItemOriginals = new Dictionary<ToolStripItem, Orig>();
         private static readonly List<Action> _repaintQueue = new List<Action>();
         private static readonly HashSet<ToolStripItem> _queuedItems = new HashSet<ToolStripItem>();
 
@@ -148,7 +148,7 @@ namespace JalbeLio
             // Only the first call for a control records its colors. Later calls return that first
             // snapshot, so running Apply again on the same form still compares against the colors
             // from before any theming. An entry is removed when its control is disposed.
-            if (!_stash_Control_ToOrig.TryGetValue(c, out var o))
+            if (!_controlOriginals.TryGetValue(c, out var o))
             {
                 o = new Orig
                 {
@@ -164,8 +164,8 @@ namespace JalbeLio
                 if (c is MyGroupBox gb)
                     o.UseVisualStylesBackColor = gb.UseVisualStylesBackColor;
 
-                _stash_Control_ToOrig[c] = o;
-                c.Disposed += (sender, e) => _stash_Control_ToOrig.Remove(c);
+                _controlOriginals[c] = o;
+                c.Disposed += (sender, e) => _controlOriginals.Remove(c);
             }
             return o;
         }
@@ -474,14 +474,14 @@ namespace JalbeLio
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static Color ApplyMenuStripItemColor(ToolStripItem item, Color candidate)
         {
-            if (!_stash_ToolStripItem_ToOrig.TryGetValue(item, out var o))
+            if (!_toolStripItemOriginals.TryGetValue(item, out var o))
             {
                 o = new Orig
                 {
                     BackColor = item.BackColor,
                     ForeColor = item.ForeColor
                 };
-                _stash_ToolStripItem_ToOrig[item] = o;
+                _toolStripItemOriginals[item] = o;
             }
             // Only items whose first-seen fore color was the default get the strip fore color. Any
             // other color is kept as passed in. Because the stash keeps the first-seen color, an

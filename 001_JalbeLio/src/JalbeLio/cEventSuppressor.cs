@@ -67,22 +67,22 @@ namespace JalbeLio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Dictionary<object, Delegate[]> CollectEntries(Dictionary<object, Delegate[]> activHandlers, object entry, FieldInfo fieldKey, FieldInfo fieldNext, FieldInfo fieldHandler)
+        private Dictionary<object, Delegate[]> CollectEntries(Dictionary<object, Delegate[]> activeHandlers, object entry, FieldInfo fieldKey, FieldInfo fieldNext, FieldInfo fieldHandler)
         {
             while (entry != null)
             {
                 object key = fieldKey.GetValue(entry);
                 Delegate @delegate = (Delegate)fieldHandler.GetValue(entry);
                 // Entries with a null handler are skipped. If a key repeats, the first entry wins.
-                if (@delegate != null && !activHandlers.ContainsKey(key))
+                if (@delegate != null && !activeHandlers.ContainsKey(key))
                 {
                     // Splitting the delegate lets each subscriber be removed and re-added on its
                     // own. For example, two Click handlers give an array of two.
-                    activHandlers.Add(key, @delegate.GetInvocationList());
+                    activeHandlers.Add(key, @delegate.GetInvocationList());
                 }
                 entry = fieldNext.GetValue(entry);
             }
-            return activHandlers;
+            return activeHandlers;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
