@@ -23,7 +23,7 @@ namespace Voyage
         /// Being a HashSet, adding an index already present changes nothing, so each index is held
         /// at most once.
         /// </summary>
-        public HashSet<int> IsPreviewFixedPlacementsSelectionMode = new HashSet<int>();
+        public HashSet<int> SelectedFixedChartIndexes = new HashSet<int>();
         private VoyageShape CurrentShape;
         private SharpDX.Direct2D1.Factory PreviewDirect2DFactory;
         private SharpDX.DirectWrite.Factory PreviewDirectWriteFactory;
@@ -244,7 +244,7 @@ namespace Voyage
             if (FixedPlacementsListBox.SelectedItem is FixedListItem item)
             {
                 FixedPlacementBaseState.Remove(item.Placement);
-                IsPreviewFixedPlacementsSelectionMode.Remove(item.Placement.Index);
+                SelectedFixedChartIndexes.Remove(item.Placement.Index);
                 RefreshFixedPlacementsList();
                 PreviewUpdate();
             }
@@ -293,7 +293,7 @@ namespace Voyage
         private void ClearButton_Click(object sender, System.EventArgs e)
         {
             FixedPlacementBaseState.Clear();
-            IsPreviewFixedPlacementsSelectionMode.Clear();
+            SelectedFixedChartIndexes.Clear();
             RefreshFixedPlacementsList();
             PreviewUpdate();
         }
@@ -338,7 +338,7 @@ namespace Voyage
             if (FixedPlacementBaseState.Any(p => p.Index == placement.Chart.Index))
                 return;
             FixedPlacementBaseState.Add(new FixedChartPlacement(placement.Chart.Index, placement.Ring, placement.Chart.RequiredLevel));
-            IsPreviewFixedPlacementsSelectionMode.Add(placement.Chart.Index);
+            SelectedFixedChartIndexes.Add(placement.Chart.Index);
             RefreshFixedPlacementsList();
         }
 
@@ -415,7 +415,7 @@ namespace Voyage
                     RenderPreview(placement.Left, placement.Top, placement.Right - placement.Left, placement.Bottom - placement.Top, isFixed ? FixedFillBrush : ChartFillBrush);
                     PreviewRenderTarget.DrawText(placement.Chart.Index + " " + GetPriorityLabel(placement.Chart.Side) + "\nL" + placement.Chart.RequiredLevel, TitleTextFormat, new SharpDX.Mathematics.Interop.RawRectangleF(placement.Left + 4, placement.Top + 2, placement.Right, placement.Bottom), ChartBorderBrush);
                     if (isFixed)
-                        IsSetupCloseRequested(placement.Right - 12, placement.Top + 2, 10, IsPreviewFixedPlacementsSelectionMode.Contains(placement.Chart.Index));
+                        DrawFixedMark(placement.Right - 12, placement.Top + 2, 10, SelectedFixedChartIndexes.Contains(placement.Chart.Index));
                 }
             }
             string title = CurrentShape == null
@@ -466,7 +466,7 @@ namespace Voyage
         /// <summary>
         /// The cross that marks a fixed placement; brighter while the chart is selected.
         /// </summary>
-        private void IsSetupCloseRequested(float x, float y, int size, bool highlighted)
+        private void DrawFixedMark(float x, float y, int size, bool highlighted)
         {
             var brush = highlighted ? FixedBorderBrush : ChartBorderBrush;
             PreviewRenderTarget.DrawLine(new SharpDX.Mathematics.Interop.RawVector2(x, y), new SharpDX.Mathematics.Interop.RawVector2(x + size, y + size), brush, 2f);
