@@ -139,7 +139,7 @@ namespace JalbeLio
         {
             // Treat "green-ish" colors as intentional / hardcoded accent/success.
             // Only bypass theme recolor for the known green button.
-            return c == Color.FromArgb(0x1F, 0x5A, 0x27); // ActivateExilebndrToggle button color
+            return c == AppGreen_WoodsGreen; // ActivateExilebndrToggle button color
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
